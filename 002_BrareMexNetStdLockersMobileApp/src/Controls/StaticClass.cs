@@ -1,0 +1,12 @@
+namespace BrareMex.NetStd.Lockers.MobileApp.Controls;
+
+public static class StaticClass
+{
+    /// <summary>
+    /// Writes the message and the inner exception, but not the outer stack trace.
+    /// </summary>
+    public static void Log(this Exception e)
+    {
+        Console.WriteLine($"{e.Message} - {e.InnerException}");
+    }
+}

@@ -1,0 +1,26 @@
+using Adviser.NetStd.Library.Component.Mobile.Page.ViewModel;
+using BrareMex.NetStd.Lockers.MobileApp.Loadings;
+using BrareMex.NetStd.Lockers.MobileApp.Models;
+using BrareMex.NetStd.Lockers.MobileApp.Models.DataModels;
+using CommunityToolkit.Mvvm.ComponentModel;
+using System.Collections.ObjectModel;
+
+namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
+{
+    public partial class DomainListViewModel : AbstractViewModel
+    {
+        /// <summary>
+        /// The collection is created once here, so bindings see items added or removed without a
+        /// property change.
+        /// </summary>
+        [ObservableProperty]
+        public ObservableCollection<EmailAddress> domains = new ObservableCollection<EmailAddress>();
+
+        /// <summary>
+        /// Starts with an empty domain list.
+        /// </summary>
+        public DomainListViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using BrareMex.NetStd.Lockers.MobileApp.WebSocket.Enums;
+
+namespace BrareMex.NetStd.Lockers.MobileApp.WebSocket.Models
+{
+    /// <summary>
+    /// Reboot request sent to the client named by DestinationId.
+    /// </summary>
+    public class RebootWebSocketModel : AbstractLockersWebSocketModel
+    {
+        public string DestinationId { get; set; }
+
+        public override WebSocketContents WebSocketContent { get; set; } = WebSocketContents.Reboot;
+    }
+}
