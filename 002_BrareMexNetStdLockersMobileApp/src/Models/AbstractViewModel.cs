@@ -32,6 +32,14 @@ public partial class AbstractViewModel : AbstractDataModel
         }
     }
 
+    /// <summary>
+    /// The colour of the app's current theme.
+    /// </summary>
+    public Color GetColorForTheme(Color lightColor, Color darkColor)
+    {
+        return Application.Current.UserAppTheme == OSAppTheme.Dark ? darkColor : lightColor;
+    }
+
     public virtual string ConvertToJson()
     {
         return JsonConvert.SerializeObject(this);

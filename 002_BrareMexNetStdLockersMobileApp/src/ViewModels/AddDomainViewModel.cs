@@ -1,5 +1,4 @@
 using Adviser.NetStd.Library.Component.Mobile.Page.ViewModel;
-using BrareMex.NetStd.Lockers.MobileApp.Loadings;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Humanizer;

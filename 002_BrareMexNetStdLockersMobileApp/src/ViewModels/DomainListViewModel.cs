@@ -1,5 +1,4 @@
 using Adviser.NetStd.Library.Component.Mobile.Page.ViewModel;
-using BrareMex.NetStd.Lockers.MobileApp.Loadings;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
 using BrareMex.NetStd.Lockers.MobileApp.Models.DataModels;
 using CommunityToolkit.Mvvm.ComponentModel;

@@ -1,15 +1,8 @@
 using Acr.UserDialogs;
 using Adviser.NetStd.Library.Api.Job;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
-using BrareMex.NetStd.Lockers.MobileApp.Factories.Api;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
-using BrareMex.NetStd.Lockers.MobileApp.Models.Api;
-using BrareMex.NetStd.Lockers.MobileApp.Models.Connection;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using BrareMex.NetStd.Lockers.MobileApp.Models.Others;
-using BrareMex.NetStd.Lockers.MobileApp.Tools;
-using BrareMex.NetStd.Lockers.MobileApp.Tools.Api;
-using BrareMex.NetStd.Lockers.MobileApp.Tools.Interfaces;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Humanizer;

@@ -1,14 +1,11 @@
 using System;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using BrareMex.NetStd.Lockers.BusinessEntities;
-using BrareMex.NetStd.Lockers.MobileApp.Helpers;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.CommunityToolkit.Extensions;
-using BrareMex.NetStd.Lockers.MobileApp.Contracts;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views;
 

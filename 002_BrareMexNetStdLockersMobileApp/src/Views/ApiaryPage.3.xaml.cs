@@ -1,6 +1,5 @@
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using BrareMex.NetStd.Lockers.MobileApp.Views.Components.ApiaryComponents;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -1,8 +1,3 @@
-using BrareMex.CommonTypes.RequestResponse.Handling;
-using BrareMex.CommonTypes.RequestResponse.Operation;
-using BrareMex.NetStd.Lockers.MobileApp.Interfaces;
-using BrareMex.NetStd.Lockers.MobileApp.LanguageResources;
-using BrareMex.NetStd.Lockers.MobileApp.Services;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using System;
 using System.Threading.Tasks;

@@ -3,24 +3,12 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Adviser.NetStd.Library;
-using BrareMex.NetStd.Lockers.MobileApp.Views.ControlTemplates;
-using BrareMex.NetStd.Lockers.Datacutes.Data;
 using BrareMex.NetStd.Lockers.MobileApp.Views;
 using Plugin.Media;
 using Acr.UserDialogs;
-using BrareMex.NetStd.Lockers.WebClient.ApiaryController;
 using Plugin.PushNotification;
 using Adviser.NetStd.Library.Services;
-using BrareMex.NetStd.Lockers.WebClient;
-using BrareMex.NetStd.Lockers.MobileApp.Data;
-using BrareMex.NetStd.Lockers.MobileApp.Lockers.Services;
-using BrareMex.NetStd.Lockers.WebClient.VisitController;
-using BrareMex.NetStd.Lockers.WebClient.PersonController;
-using BrareMex.NetStd.Lockers.WebClient.ApplicationFormController;
 using BrareMex.NetStd.Lockers.MobileApp;
-using BrareMex.NetStd.Lockers.WebClient.HiveController;
-using BrareMex.NetStd.Lockers.WebClient.BackupController;
-using BrareMex.NetStd.Lockers.MobileApp.Views.ControlTemplates.Apiaries;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views
 {

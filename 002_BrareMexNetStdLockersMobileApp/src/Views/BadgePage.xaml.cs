@@ -1,16 +1,8 @@
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
-using BrareMex.NetStd.Lockers.MobileApp.ImageModels;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using BrareMex.NetStd.Lockers.MobileApp.Persistence;
-using BrareMex.NetStd.Lockers.MobileApp.Services;
-using BrareMex.NetStd.Lockers.MobileApp.Storage;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
-using BrareMex.NetStd.Lockers.MobileApp.ViewModels.Core;
-using BrareMex.NetStd.Lockers.Persistence;
-using BrareMex.NetStd.Lockers.Persistence.MappingTables;
-using BrareMex.NetStd.Lockers.Persistence.Repository;
 using Newtonsoft.Json;
 using System;
 using System.Collections.ObjectModel;

@@ -5,7 +5,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using BrareMex.NetStd.Lockers.MobileApp.WebSocket.ClientModels;
-using BrareMex.NetStd.Lockers.Persistence.Enums;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.WebSocket
 {

@@ -1,7 +1,5 @@
 using BrareMex.NetStd.Lockers.MobileApp.Controls;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
-using BrareMex.NetStd.Lockers.MobileApp.Services.EventServices;
-using BrareMex.NetStd.Lockers.MobileApp.Services.LockerServices.ApiaryLockerService;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using Rg.Plugins.Popup.Extensions;
 using System;
@@ -10,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
-using BrareMex.NetStd.Lockers.MobileApp.Resources.Localization;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
 {

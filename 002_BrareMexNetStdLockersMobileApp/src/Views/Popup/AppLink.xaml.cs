@@ -2,7 +2,6 @@ using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
 using BrareMex.NetStd.Lockers.MobileApp.Models.DataModels;
-using BrareMex.NetStd.Lockers.MobileApp.Resources.Languages;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using BrareMex.NetStd.Lockers.MobileApp.Controls;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using BrareMex.NetStd.Lockers.MobileApp.Services;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using BrareMex.NetStd.Lockers.MobileApp.WebSocket;
 using BrareMex.NetStd.Lockers.MobileApp.WebSocket.Models;

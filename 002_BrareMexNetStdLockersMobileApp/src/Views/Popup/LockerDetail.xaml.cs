@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms.Xaml;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using BrareMex.NetStd.Lockers.MobileApp.ViewModels.Lockers;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrareMex.NetStd.Lockers.MobileApp.Contracts.ViewModels;
 using BrareMex.NetStd.Lockers.MobileApp.Extensions;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
