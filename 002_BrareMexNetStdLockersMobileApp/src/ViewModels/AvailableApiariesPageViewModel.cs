@@ -48,6 +48,16 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
 		[ObservableProperty]
 		private bool isAdmin;
 
+		[ObservableProperty]
+		private string lastUpdate;
+
+		/// <summary>
+		/// The user's language; a change re-reads every text bound to Id through TranslationConverter.
+		/// </summary>
+		[ObservableProperty]
+		[NotifyPropertyChangedFor(nameof(Id))]
+		private string languageId;
+
 		public void Reset()
 		{
 			

@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using BrareMex.NetStd.Lockers.MobileApp.Extensions;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
@@ -10,11 +11,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.CommunityToolkit.Effects;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views
 {
+    /// <summary>
+    /// Page des ruchers
+    /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ApiaryPage : AbstractContentPage
     {
@@ -61,7 +67,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                     // The timestamp is set before the sync runs, so it changes even when the
                     // request fails or returns null.
                     Model.LastUpdate = DateTime.Now.ConvertToStringCustom();
-                    var resFonc = await new GetSyncJob().Sync<List<Apiary>>("Apiary", "GetAllAssociated");
+                    var resFonc = await new SyncJob().Sync<Apiary>("Apiary", "GetAllAssociated");
                     // A null result leaves the previous Apiaries and groups on screen.
                     if (resFonc != null)
                     {
@@ -78,6 +84,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 {
 
                 }
+
+                // Location, the location-ordered apiaries and the available ones.
+                await OnPageAppearing();
 
                 // The loading dialog is hidden on both the success and the failure paths, so it
                 // never stays open after LoadData.
@@ -150,7 +159,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             await LoadData();
         }
 
-        private void IsAdmin_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        private void IsAdmin_CheckedChanged(object sender, ToggledEventArgs e)
         {
             // Grouping is rebuilt right away because ManageApiaryList filters on IsAdmin.
             Model.IsAdmin = e.Value;
@@ -237,6 +246,712 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             var storageValue = await SecureStorageFactory.Get("ApiUrlKey");
 
             ToastFactory.ToastSuccess($"URL Api : {storageValue}");
+        }
+
+        /// <summary>
+        /// Follows the user's language: a change raises Id's change, so every text translated
+        /// through TranslationConverter is read again.
+        /// </summary>
+        private async Task ManageLanguage()
+        {
+            await UserFactory.GetCurrentUser();
+            Model.LanguageId = UserFactory.GetLanguageId();
+        }
+
+        /// <summary>
+        /// The outer stack that the refresh view wraps; it holds the admin switch, the empty state and
+        /// both apiary lists.
+        /// </summary>
+        private StackLayout ApiaryList;
+
+        /// <summary>
+        /// Page has navigation bar property
+        /// </summary>
+        /// <returns></returns>
+        public new bool HasNavigationBar() => false;
+
+        /// <summary>
+        /// Builds the page layout
+        /// </summary>
+        private void InitializeComponent()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            SetBinding(TitleProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "back"));
+
+            var mainLayout = new StackLayout { Margin = new Thickness(0, 20, 0, 0) };
+
+            // Header
+            var headerLayout = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Orientation = StackOrientation.Horizontal,
+                Padding = new Thickness(20, 0)
+            };
+
+            var titleLayout = new StackLayout { Spacing = 0 };
+
+            var titleLabel = new Label();
+            titleLabel.SetBinding(Label.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_title"));
+            titleLabel.FontSize = 26;
+            titleLayout.Children.Add(titleLabel);
+
+            var subtitleLabel = new Label { FontSize = 26, FontAttributes = FontAttributes.Bold };
+            var subtitleText = new FormattedString();
+            var subtitleFirstSpan = new Span();
+            subtitleFirstSpan.SetBinding(Span.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_subtitle_first"));
+            subtitleText.Spans.Add(subtitleFirstSpan);
+            var subtitleSecondSpan = new Span();
+            subtitleSecondSpan.SetBinding(Span.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_subtitle_second"));
+            subtitleSecondSpan.TextColor = (Color)Application.Current.Resources["MainColor"];
+            subtitleText.Spans.Add(subtitleSecondSpan);
+            subtitleLabel.FormattedText = subtitleText;
+            titleLayout.Children.Add(subtitleLabel);
+
+            headerLayout.Children.Add(titleLayout);
+
+            var addApiaryLayout = new RelativeLayout();
+            addApiaryLayout.SetBinding(IsVisibleProperty, new Binding("AvailableApiaries", converter: (IValueConverter)Application.Current.Resources["EmptyCollectionToBooleanConverter"]));
+            addApiaryLayout.VerticalOptions = LayoutOptions.Center;
+            addApiaryLayout.HorizontalOptions = LayoutOptions.EndAndExpand;
+            addApiaryLayout.HeightRequest = 60;
+            addApiaryLayout.WidthRequest = 44;
+
+            var addApiaryImage = new Image
+            {
+                HeightRequest = 40,
+                WidthRequest = 40,
+                Source = "Plus"
+            };
+            var addApiaryTap = new TapGestureRecognizer();
+            addApiaryTap.Tapped += AddApiary_Tapped;
+            addApiaryImage.GestureRecognizers.Add(addApiaryTap);
+            addApiaryLayout.Children.Add(addApiaryImage, Constraint.Constant(4), Constraint.Constant(10));
+
+            var countFrame = new Frame
+            {
+                HasShadow = false,
+                BackgroundColor = Color.Red,
+                CornerRadius = 10,
+                WidthRequest = 16,
+                HeightRequest = 16,
+                Padding = new Thickness(2),
+                Margin = new Thickness(0)
+            };
+            var countLabel = new Label { TextColor = Color.White };
+            countLabel.SetBinding(Label.TextProperty, new Binding("AvailableApiaries.Count"));
+            countLabel.FontSize = 12;
+            countLabel.HorizontalTextAlignment = TextAlignment.Center;
+            countLabel.VerticalTextAlignment = TextAlignment.Center;
+            countFrame.Content = countLabel;
+            addApiaryLayout.Children.Add(countFrame, Constraint.Constant(28), Constraint.Constant(8));
+
+            headerLayout.Children.Add(addApiaryLayout);
+            mainLayout.Children.Add(headerLayout);
+
+            // Content
+            var refreshView = new RefreshView { Padding = new Thickness(20, 0) };
+            refreshView.SetBinding(RefreshView.IsRefreshingProperty, new Binding("IsLoading"));
+            refreshView.Refreshing += RefreshView_Refreshing;
+            refreshView.HorizontalOptions = LayoutOptions.FillAndExpand;
+            refreshView.VerticalOptions = LayoutOptions.FillAndExpand;
+
+            var apiaryList = new StackLayout
+            {
+                StyleId = "ApiaryList",
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            ApiaryList = apiaryList;
+
+            var contentLayout = new StackLayout
+            {
+                Padding = new Thickness(0),
+                Spacing = 0,
+                Margin = new Thickness(0),
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+
+            // Admin mode
+            var adminLayout = new StackLayout();
+            adminLayout.SetBinding(IsVisibleProperty, new Binding("IsAccountAdmin"));
+            adminLayout.Orientation = StackOrientation.Horizontal;
+            adminLayout.HorizontalOptions = LayoutOptions.FillAndExpand;
+            adminLayout.Margin = new Thickness(0, 0, 0, 20);
+
+            var adminLabel = new Label
+            {
+                Text = "Mode administrateur",
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Start,
+                FontSize = 16
+            };
+            var changeApiUrlTap = new TapGestureRecognizer();
+            changeApiUrlTap.Tapped += ChangeApiUrl_Tapped;
+            adminLabel.GestureRecognizers.Add(changeApiUrlTap);
+            adminLayout.Children.Add(adminLabel);
+
+            var adminSwitch = new Switch();
+            adminSwitch.SetBinding(Switch.IsToggledProperty, new Binding("IsAdmin"));
+            IconTintColorEffect.SetTintColor(adminSwitch, (Color)Application.Current.Resources["MainColor"]);
+            adminSwitch.VerticalOptions = LayoutOptions.Center;
+            adminSwitch.HorizontalOptions = LayoutOptions.EndAndExpand;
+            adminSwitch.Toggled += IsAdmin_CheckedChanged;
+            adminLayout.Children.Add(adminSwitch);
+
+            contentLayout.Children.Add(adminLayout);
+
+            // Empty state
+            var emptyLayout = new StackLayout();
+            emptyLayout.SetBinding(IsVisibleProperty, new Binding("ApiaryLists", converter: (IValueConverter)Application.Current.Resources["ListIsNullOrEmptyConverter"]));
+            emptyLayout.Padding = new Thickness(0);
+            emptyLayout.Margin = new Thickness(0, 40, 0, 0);
+            emptyLayout.Spacing = 0;
+            emptyLayout.VerticalOptions = LayoutOptions.StartAndExpand;
+
+            var emptyContentLayout = new StackLayout
+            {
+                Padding = new Thickness(0),
+                Margin = new Thickness(0)
+            };
+
+            var emptyImage = new Image();
+            emptyImage.SetBinding(IsVisibleProperty, new Binding("AddDomainVisible"));
+            emptyImage.Source = "apiaryEmptyState";
+            emptyImage.WidthRequest = 160;
+            emptyImage.HeightRequest = 160;
+            emptyImage.HorizontalOptions = LayoutOptions.CenterAndExpand;
+            emptyImage.Margin = new Thickness(0, 0, 0, 20);
+            emptyContentLayout.Children.Add(emptyImage);
+
+            var emptyTitleLabel = new Label();
+            emptyTitleLabel.SetBinding(Label.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_empty"));
+            emptyTitleLabel.Style = (Style)Application.Current.Resources["NoDataTitle"];
+            emptyTitleLabel.HorizontalTextAlignment = TextAlignment.Center;
+            emptyTitleLabel.IsVisible = false;
+            emptyContentLayout.Children.Add(emptyTitleLabel);
+
+            var emptyDetailLabel = new Label();
+            emptyDetailLabel.SetBinding(Label.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_empty_detail"));
+            emptyDetailLabel.HorizontalTextAlignment = TextAlignment.Center;
+            emptyDetailLabel.Margin = new Thickness(0, 20, 0, 0);
+            emptyContentLayout.Children.Add(emptyDetailLabel);
+
+            var eligibilityLabel = new Label { HorizontalTextAlignment = TextAlignment.Center };
+            var eligibilityText = new FormattedString();
+            var eligibilityStartSpan = new Span();
+            eligibilityStartSpan.SetBinding(Span.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_empty_eligibility_start"));
+            eligibilityText.Spans.Add(eligibilityStartSpan);
+            var eligibilityCountSpan = new Span();
+            eligibilityCountSpan.SetBinding(Span.TextProperty, new Binding("AvailableApiaries.Count"));
+            eligibilityCountSpan.TextColor = (Color)Application.Current.Resources["MainColor"];
+            eligibilityCountSpan.FontAttributes = FontAttributes.Bold;
+            eligibilityText.Spans.Add(eligibilityCountSpan);
+            var eligibilityEndSpan = new Span();
+            eligibilityEndSpan.SetBinding(Span.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "apiary_empty_eligibility_end"));
+            eligibilityText.Spans.Add(eligibilityEndSpan);
+            eligibilityLabel.FormattedText = eligibilityText;
+            emptyContentLayout.Children.Add(eligibilityLabel);
+
+            emptyLayout.Children.Add(emptyContentLayout);
+
+            var addDomainLayout = new StackLayout();
+            addDomainLayout.SetBinding(IsVisibleProperty, new Binding("AddDomainVisible"));
+            addDomainLayout.Margin = new Thickness(0, 20);
+
+            var addDomainButton = new Button
+            {
+                HeightRequest = 60,
+                CornerRadius = 28,
+                Padding = new Thickness(0),
+                Margin = new Thickness(0, 20, 0, 0)
+            };
+            addDomainButton.SetBinding(Button.TextProperty, new Binding("Id", converter: (IValueConverter)Application.Current.Resources["TranslationConverter"], converterParameter: "domain_add"));
+            addDomainButton.Clicked += AddDomain_Clicked;
+            addDomainButton.BackgroundColor = (Color)Application.Current.Resources["MainColor"];
+            addDomainButton.HorizontalOptions = LayoutOptions.FillAndExpand;
+            addDomainLayout.Children.Add(addDomainButton);
+
+            emptyLayout.Children.Add(addDomainLayout);
+            contentLayout.Children.Add(emptyLayout);
+
+            // Available apiaries
+            var availableApiariesList = new ListView(ListViewCachingStrategy.RecycleElementAndDataTemplate);
+            availableApiariesList.SetBinding(IsVisibleProperty, new Binding("AvailableApiariesVisible"));
+            availableApiariesList.Refreshing += RefreshView_Refreshing;
+            availableApiariesList.SetBinding(ListView.IsRefreshingProperty, new Binding("IsLoading"));
+            availableApiariesList.IsPullToRefreshEnabled = true;
+            availableApiariesList.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
+            availableApiariesList.BackgroundColor = Color.Transparent;
+            availableApiariesList.SetBinding(ListView.ItemsSourceProperty, new Binding("AvailableApiaries"));
+            availableApiariesList.Margin = new Thickness(0, 20, 0, 0);
+            availableApiariesList.SeparatorVisibility = SeparatorVisibility.None;
+            availableApiariesList.HasUnevenRows = true;
+            availableApiariesList.SelectionMode = ListViewSelectionMode.None;
+            availableApiariesList.SeparatorColor = Color.Transparent;
+            availableApiariesList.ItemTemplate = new DataTemplate(LoadAvailableApiaryTemplate);
+            contentLayout.Children.Add(availableApiariesList);
+
+            // Apiaries grouped by domain
+            var apiariesList = new ListView(ListViewCachingStrategy.RecycleElementAndDataTemplate);
+            apiariesList.SetBinding(IsVisibleProperty, new Binding("ApiaryLists", converter: (IValueConverter)Application.Current.Resources["EmptyCollectionToBooleanConverter"]));
+            apiariesList.SetBinding(ListView.IsRefreshingProperty, new Binding("IsLoading"));
+            apiariesList.IsPullToRefreshEnabled = true;
+            apiariesList.Refreshing += RefreshView_Refreshing;
+            apiariesList.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
+            apiariesList.BackgroundColor = Color.Transparent;
+            apiariesList.SetBinding(ListView.ItemsSourceProperty, new Binding("ApiaryLists"));
+            apiariesList.Margin = new Thickness(0);
+            apiariesList.IsGroupingEnabled = true;
+            apiariesList.SeparatorVisibility = SeparatorVisibility.None;
+            apiariesList.HasUnevenRows = true;
+            apiariesList.SelectionMode = ListViewSelectionMode.None;
+            apiariesList.SeparatorColor = Color.Transparent;
+            apiariesList.GroupHeaderTemplate = CreateHeaderTemplate();
+            apiariesList.ItemTemplate = new DataTemplate(LoadApiaryTemplate);
+            contentLayout.Children.Add(apiariesList);
+
+            apiaryList.Children.Add(contentLayout);
+            refreshView.Content = apiaryList;
+            mainLayout.Children.Add(refreshView);
+
+            Content = mainLayout;
+        }
+
+        private async Task OnPageAppearing()
+        {
+            try
+            {
+                // Without a model there is nowhere to store results, so nothing is fetched.
+                if (Model == null)
+                {
+                    return;
+                }
+
+                Model.IsLoading = true;
+
+                try
+                {
+                    // Waits at most three seconds. Any failure is swallowed, so loading continues
+                    // with whatever Location the model already held.
+                    var location = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Best, TimeSpan.FromSeconds(3)));
+                    Model.Location = location;
+                }
+                catch { }
+
+                // Current-culture ToString may use a comma as decimal separator; it is swapped for
+                // a dot so the URL path segment parses. With no location, both coordinates become
+                // "0".
+                var latitude = Model?.Location?.Latitude.ToString()?.Replace(",", ".") ?? "0";
+                var longitude = Model?.Location?.Longitude.ToString()?.Replace(",", ".") ?? "0";
+
+                Model.Apiaries = await new SyncJob().Get<Apiary>(nameof(Apiary), $"FindByAccount/{latitude}/{longitude}");
+                Model.AvailableApiaries = await new SyncJob().Get<Apiary>(nameof(Apiary), $"FindAvailable");
+
+                ManageApiaryList();
+                Model.IsLoading = false;
+            }
+            catch (Exception exception) { }
+        }
+
+        private ViewCell LoadAvailableApiaryTemplate()
+        {
+            var cell = new ViewCell();
+
+            var cellLayout = new StackLayout
+            {
+                Padding = new Thickness(0, 5)
+            };
+            cellLayout.SetBinding(BindableObject.BindingContextProperty, ".");
+            cellLayout.SetAppThemeColor(VisualElement.BackgroundColorProperty, (Color)GetStaticResource("BackgroundColorLight"), (Color)GetStaticResource("BackgroundColorDark"));
+
+            var swipeView = new SwipeView();
+            swipeView.SwipeEnded += SwipeView_SwipeEnded;
+
+            var addFrame = new Frame
+            {
+                CornerRadius = 15f,
+                Margin = new Thickness(0, 0, 10, 0),
+                Padding = new Thickness(40, 0),
+                HasShadow = false,
+                IsClippedToBounds = true,
+                BackgroundColor = (Color)GetStaticResource("SuccessColor"),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            addFrame.SetBinding(BindableObject.BindingContextProperty, ".");
+
+            var addTap = new TapGestureRecognizer();
+            addTap.Tapped += AssociateApiary_Tapped;
+            addFrame.GestureRecognizers.Add(addTap);
+
+            var plusImage = new Image
+            {
+                Source = "Plus",
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center
+            };
+            IconTintColorEffect.SetTintColor(plusImage, Color.White);
+            addFrame.Content = plusImage;
+
+            var addItemView = new SwipeItemView
+            {
+                Content = addFrame
+            };
+            swipeView.LeftItems = new SwipeItems { addItemView };
+
+            var apiaryFrame = new Frame
+            {
+                HasShadow = false,
+                CornerRadius = 15f,
+                Margin = new Thickness(0),
+                Padding = new Thickness(0)
+            };
+            apiaryFrame.SetAppThemeColor(VisualElement.BackgroundColorProperty, (Color)GetStaticResource("LockerBackgroundColorLight"), (Color)GetStaticResource("LockerBackgroundColorDark"));
+
+            var selectTap = new TapGestureRecognizer();
+            selectTap.Tapped += SelectApiaryButton_Clicked;
+            apiaryFrame.GestureRecognizers.Add(selectTap);
+
+            var frameLayout = new StackLayout();
+
+            var rowLayout = new StackLayout
+            {
+                Padding = new Thickness(15),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                Orientation = StackOrientation.Horizontal
+            };
+
+            var pictureSource = new UriImageSource
+            {
+                CachingEnabled = false,
+                CacheValidity = TimeSpan.FromDays(5)
+            };
+            pictureSource.SetBinding(UriImageSource.UriProperty, "PictureUrl");
+
+            var pictureImage = new Image
+            {
+                HeightRequest = 60d,
+                WidthRequest = 60d,
+                IsEnabled = true,
+                Source = pictureSource
+            };
+            rowLayout.Children.Add(pictureImage);
+
+            var textLayout = new StackLayout
+            {
+                Spacing = 5d,
+                Padding = new Thickness(0, 0, 0, 0),
+                Margin = new Thickness(0, 0, 0, 0),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.CenterAndExpand
+            };
+
+            var nameLabel = new Label
+            {
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 18d
+            };
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+            textLayout.Children.Add(nameLabel);
+
+            var locationLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal
+            };
+
+            var locationLabel = new Label
+            {
+                FontSize = 14d,
+                VerticalOptions = LayoutOptions.Center,
+                VerticalTextAlignment = TextAlignment.Center
+            };
+
+            var locationText = new FormattedString();
+
+            var areaSpan = new Span();
+            areaSpan.SetBinding(Span.TextProperty, "AreaName");
+            locationText.Spans.Add(areaSpan);
+
+            locationText.Spans.Add(new Span { Text = ", " });
+
+            var sectorSpan = new Span();
+            sectorSpan.SetBinding(Span.TextProperty, "SectorName");
+            locationText.Spans.Add(sectorSpan);
+
+            locationLabel.FormattedText = locationText;
+            locationLayout.Children.Add(locationLabel);
+            textLayout.Children.Add(locationLayout);
+            rowLayout.Children.Add(textLayout);
+            frameLayout.Children.Add(rowLayout);
+            apiaryFrame.Content = frameLayout;
+            swipeView.Content = apiaryFrame;
+            cellLayout.Children.Add(swipeView);
+            cell.View = cellLayout;
+
+            return cell;
+        }
+
+        private object GetStaticResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out object value))
+            {
+                return value;
+            }
+
+            return Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Builds one list cell for an apiary item: a tappable card inside a SwipeView whose
+        /// right-hand swipe item deletes. Every binding path resolves against the item set as the
+        /// cell's BindingContext.
+        /// </summary>
+        private ViewCell LoadApiaryTemplate()
+        {
+            var deleteImage = new Image
+            {
+                Source = "bin",
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center
+            };
+            // The bin icon is tinted white so it stands out against the MainColor frame behind it.
+            deleteImage.SetValue(IconTintColorEffect.TintColorProperty, Color.White);
+
+            var deleteFrame = new Frame
+            {
+                CornerRadius = 15f,
+                Margin = new Thickness(10, 0, 0, 0),
+                Padding = new Thickness(40, 0),
+                HasShadow = false,
+                IsClippedToBounds = true,
+                BackgroundColor = (Color)FindResource("MainColor"),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                Content = deleteImage
+            };
+            // Binding the delete frame's context to the cell's item means the item travels with
+            // the frame, so the tap handler can reach it through the sender.
+            deleteFrame.SetBinding(BindableObject.BindingContextProperty, ".");
+            var deleteTap = new TapGestureRecognizer();
+            deleteTap.Tapped += DeleteButton_Clicked;
+            deleteFrame.GestureRecognizers.Add(deleteTap);
+
+            // Swiping reveals only this single item, a custom view rather than a SwipeItem, so the
+            // rounded frame and its margin can be styled like the card.
+            var swipeItems = new SwipeItems
+            {
+                new SwipeItemView { Content = deleteFrame }
+            };
+
+            var pictureSource = new UriImageSource
+            {
+                CachingEnabled = false,
+                CacheValidity = TimeSpan.FromDays(5)
+            };
+            pictureSource.SetBinding(UriImageSource.UriProperty, "PictureUrl");
+
+            var picture = new Image
+            {
+                HeightRequest = 60,
+                WidthRequest = 60,
+                IsEnabled = true,
+                Source = pictureSource
+            };
+
+            var nameLabel = new Label
+            {
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 18
+            };
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+            nameLabel.SetBinding(Label.HorizontalTextAlignmentProperty, "TextAlignment");
+
+            var infoLabel = new Label
+            {
+                FontSize = 14
+            };
+            infoLabel.SetBinding(Label.TextProperty, "LockerInfo");
+            infoLabel.SetBinding(Label.HorizontalTextAlignmentProperty, "TextAlignment");
+
+            var distanceLabel = new Label
+            {
+                FontSize = 12,
+                VerticalOptions = LayoutOptions.Center,
+                VerticalTextAlignment = Xamarin.Forms.TextAlignment.Center
+            };
+            distanceLabel.SetBinding(Label.TextProperty, "DistanceInMetersText");
+            distanceLabel.SetBinding(Label.HorizontalTextAlignmentProperty, "TextAlignment");
+
+            var distanceLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Spacing = 5,
+                Children = { distanceLabel }
+            };
+            // The distance row appears only when DistanceInMetersText is not null. An item with no
+            // distance then takes no vertical space in the text column.
+            distanceLayout.SetBinding(VisualElement.IsVisibleProperty, "DistanceInMetersText",
+                converter: (IValueConverter)FindResource("NotNullToBooleanConverter"));
+
+            var textLayout = new StackLayout
+            {
+                Spacing = 5,
+                Padding = new Thickness(0, 0, 0, 0),
+                Margin = new Thickness(0, 0, 0, 0),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Children = { nameLabel, infoLabel, distanceLayout }
+            };
+
+            var nextImage = new Image
+            {
+                HeightRequest = 24,
+                WidthRequest = 24,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                Source = "next.png"
+            };
+
+            var nextLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                Children = { nextImage }
+            };
+
+            var contentLayout = new StackLayout
+            {
+                Margin = new Thickness(0),
+                IsClippedToBounds = true,
+                Padding = new Thickness(15),
+                Spacing = 15,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                Orientation = StackOrientation.Horizontal,
+                Children = { picture, textLayout, nextLayout }
+            };
+
+            var apiaryFrame = new Frame
+            {
+                HasShadow = false,
+                CornerRadius = 15f,
+                Margin = new Thickness(0),
+                Padding = new Thickness(0),
+                Content = contentLayout
+            };
+            // SetOnAppTheme switches between the light and dark resources when the system theme
+            // changes, without rebuilding the cell.
+            apiaryFrame.SetOnAppTheme<object>(VisualElement.BackgroundColorProperty,
+                FindResource("LockerBackgroundColorLight"),
+                FindResource("LockerBackgroundColorDark"));
+            // Tapping the card itself, but not the swipe area, opens the apiary.
+            var selectTap = new TapGestureRecognizer();
+            selectTap.Tapped += SelectApiary_Tapped;
+            apiaryFrame.GestureRecognizers.Add(selectTap);
+
+            var swipeView = new SwipeView
+            {
+                RightItems = swipeItems,
+                Content = apiaryFrame
+            };
+            // The inverted binding disables the SwipeView when IsAdmin is true. Both swiping to
+            // delete and tapping the card depend on it being enabled.
+            swipeView.SetBinding(VisualElement.IsEnabledProperty, "IsAdmin",
+                converter: (IValueConverter)FindResource("InvertBoolConverter"));
+
+            var rootLayout = new StackLayout
+            {
+                Padding = new Thickness(0, 5),
+                Children = { swipeView }
+            };
+            // The root layout takes the cell's item explicitly, and the nested views inherit it
+            // from here.
+            rootLayout.SetBinding(BindableObject.BindingContextProperty, ".");
+            // The outer layout's colour matches the page background. The 5-unit vertical padding
+            // then shows as a gap between cards rather than a band of another colour.
+            rootLayout.SetOnAppTheme<object>(VisualElement.BackgroundColorProperty,
+                FindResource("BackgroundColorLight"),
+                FindResource("BackgroundColorDark"));
+
+            return new ViewCell { View = rootLayout };
+        }
+
+        /// <summary>
+        /// Looks in the page's own resources first, then falls back to the application's. The
+        /// application indexer throws KeyNotFoundException when neither dictionary has the key, so
+        /// every key used above must exist in one of them.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+
+            return Application.Current.Resources[key];
+        }
+    }
+}
+
+namespace BrareMex.NetStd.Lockers.MobileApp.Views
+{
+    using Xamarin.Forms;
+    using Xamarin.Forms.PlatformConfiguration;
+    using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+
+    public partial class ApiaryPage
+    {
+        private DataTemplate CreateHeaderTemplate()
+        {
+            // The factory runs for each header cell, so each group gets its own label and frame.
+            return new DataTemplate(() =>
+            {
+                var headerLabel = new Label
+                {
+                    VerticalOptions = LayoutOptions.CenterAndExpand,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    FontSize = 16
+                };
+                // Binds to the group's Header property; groups without it show an empty label.
+                headerLabel.SetBinding(Label.TextProperty, "Header");
+
+                var headerFrame = new Frame
+                {
+                    HasShadow = false,
+                    Padding = new Thickness(15, 10),
+                    CornerRadius = 15,
+                    Margin = new Thickness(0),
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    Content = headerLabel
+                };
+                // Light and dark colours are resolved once, when the template creates a cell; a
+                // missing key yields null, leaving that theme's background unset.
+                headerFrame.SetOnAppTheme<object>(
+                    Frame.BackgroundColorProperty,
+                    FindHeaderResource("ListHeaderBackgroundColorLight"),
+                    FindHeaderResource("ListHeaderBackgroundColorDark"));
+
+                var cell = new ViewCell { View = headerFrame };
+                // The cell's default iOS background is set transparent so that only the rounded
+                // frame shows its colour behind the header, not a rectangular cell fill around the
+                // corners.
+                cell.On<iOS>().SetDefaultBackgroundColor(Color.Transparent);
+                return cell;
+            });
+        }
+
+        /// <summary>
+        /// Looks in the page's resources first, then the application's, so a page entry with the
+        /// same key overrides the app-wide one. Returns null when neither holds the key.
+        /// </summary>
+        private object FindHeaderResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+
+            var application = Xamarin.Forms.Application.Current;
+            if (application?.Resources != null && application.Resources.TryGetValue(key, out value))
+                return value;
+
+            return null;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Utilities;
 using CommunityToolkit.Mvvm.ComponentModel;
+using Humanizer;
 using Xamarin.Forms;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Models.Core;
@@ -195,6 +196,16 @@ public partial class LockerOwnership : AbstractDataModel
     /// Texte des ouvertures
     /// </summary>
     public string OpeningText => (NumberAttemptMax == null || NumberAttemptMax <= 0 ? $"{TranslationFactory.Translate("opening_unlimited")} ({NumberAttempt})" : $"{NumberAttempt} / {NumberAttemptMax} {string.Format(TranslationFactory.Translate("opening"), StringUtility.Plural((int)NumberAttemptMax))}");
+    /// <summary>
+    /// Temps restant avant expiration (null sans expiration)
+    /// </summary>
+    public TimeSpan? RemainingTime => ExpirationVisible ? Expiration - DateTime.Now : null;
+    public string RemainingTimeString => Expiration.Humanize(culture: new System.Globalization.CultureInfo("fr-FR", false));
+    /// <summary>
+    /// Ouvertures restantes (null sans limite)
+    /// </summary>
+    public int? RemainingOpening => NumberAttemptMax > 0 ? NumberAttemptMax - NumberAttempt : null;
+    public string RemainingOpeningString => $"{RemainingOpening} {string.Format(TranslationFactory.Translate("opening"), StringUtility.Plural(RemainingOpening))}";
     /// <summary>
     /// Actualise line
     /// </summary>

@@ -10,7 +10,7 @@ using Xamarin.Forms.Xaml;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
 {
-    [XamlFilePath("Views/Popup/AppLink.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppLink : AbstractPopup
     {
         public AppLinkViewModel model = new AppLinkViewModel();
@@ -36,6 +36,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
             App.AppLink = null;
             Close();
         }
+
+        /// <summary>
+        /// Swiping the sheet down answers "not now".
+        /// </summary>
+        private void OnSwiped(object sender, SwipedEventArgs e) => NotNow_Clicked(sender, e);
 
         private async void Associate_Clicked(object sender, EventArgs e)
         {
