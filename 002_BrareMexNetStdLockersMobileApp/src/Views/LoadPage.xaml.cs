@@ -58,7 +58,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             }
 
             var job = new SyncJob();
-            var importantMessage = await job.Post<ImportantMessage>($"ImportantMessage", "Get", body: new { Version = $"{VersionTracking.CurrentVersion}" });
+            var importantMessage = await job.Post<ImportantMessage>($"ImportantMessage", "Get", datas: new { Version = $"{VersionTracking.CurrentVersion}" });
             if (!string.IsNullOrEmpty(importantMessage?.Message))
             {
                 await DisplayAlert("Important", importantMessage.Message, importantMessage.ButtonText);
