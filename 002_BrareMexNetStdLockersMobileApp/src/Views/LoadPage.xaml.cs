@@ -53,7 +53,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 // of alerts and restarts.
                 await Task.Delay(1000);
                 await DisplayAlert("Connexion impossible", "Nous sommes dans l'incapacité de créer une communication entre votre appareil et nos serveurs.", "Réessayez");
-                Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new LoadPage());
+                Xamarin.Forms.Application.Current.MainPage = App.MainNavigation = new NavigationPage(new LoadPage());
                 return;
             }
 
@@ -66,7 +66,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 // the notice while the server sends it for this version.
                 if (importantMessage.LockApp)
                 {
-                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new LoadPage());
+                    Xamarin.Forms.Application.Current.MainPage = App.MainNavigation = new NavigationPage(new LoadPage());
                     return;
                 }
             }
