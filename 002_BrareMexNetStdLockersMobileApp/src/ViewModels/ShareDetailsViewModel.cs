@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Adviser.NetStd.Library.Api.Job;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;

@@ -5,7 +5,6 @@ using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Effects;
-using Xamarin.CommunityToolkit.Extensions;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views;
 

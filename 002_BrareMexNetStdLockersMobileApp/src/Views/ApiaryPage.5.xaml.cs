@@ -7,7 +7,6 @@ using BrareMex.NetStd.Lockers.MobileApp.Views;
 using Plugin.Media;
 using Acr.UserDialogs;
 using Plugin.PushNotification;
-using Adviser.NetStd.Library.Services;
 using BrareMex.NetStd.Lockers.MobileApp;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views

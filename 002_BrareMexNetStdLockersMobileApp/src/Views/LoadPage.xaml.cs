@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
