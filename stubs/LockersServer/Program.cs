@@ -14,7 +14,7 @@ var db = Db.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
 builder.Services.AddSingleton(db);
 var app = builder.Build();
 var uploads = Path.Combine(AppContext.BaseDirectory, "uploads");
-const int Successfull = 0, OK = 1, Failed = 3; // SystemStatus numbers
+const int Successfull = 2, OK = 1, Failed = 3; // SystemStatus numbers
 var now = () => DateTime.Now;
 
 app.Use(async (c, next) =>
