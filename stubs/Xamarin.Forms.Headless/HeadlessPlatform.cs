@@ -113,7 +113,7 @@ namespace Xamarin.Forms.Headless
 
         public static void Show(string kind, string text)
         {
-            var line = $"[{kind}] {text}";
+            var line = $"[{kind}] {text?.Replace("\r", "").Replace('\n', ' ')}";
             lock (Lines)
             {
                 Lines.Add(line);
