@@ -20,6 +20,7 @@ var now = () => DateTime.Now;
 app.Use(async (c, next) =>
 {
     if (!c.Request.Path.StartsWithSegments("/Api")) { await next(); return; }
+    Console.WriteLine($"{c.Request.Method} {c.Request.Path}");
     await Db.Gate.WaitAsync();
     try { await next(); } finally { Db.Gate.Release(); }
 });
