@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -53,12 +52,12 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 // of alerts and restarts.
                 await Task.Delay(1000);
                 await DisplayAlert("Connexion impossible", "Nous sommes dans l'incapacité de créer une communication entre votre appareil et nos serveurs.", "Réessayez");
-                Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new LoadPage());
+                Xamarin.Forms.Application.Current.MainPage = App.MainNavigation = new NavigationPage(new LoadPage());
                 return;
             }
 
             var job = new SyncJob();
-            var importantMessage = await job.Post<ImportantMessage>($"ImportantMessage", "Get", body: new { Version = $"{VersionTracking.CurrentVersion}" });
+            var importantMessage = await job.Post<ImportantMessage>($"ImportantMessage", "Get", datas: new { Version = $"{VersionTracking.CurrentVersion}" });
             if (!string.IsNullOrEmpty(importantMessage?.Message))
             {
                 await DisplayAlert("Important", importantMessage.Message, importantMessage.ButtonText);
@@ -66,7 +65,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 // the notice while the server sends it for this version.
                 if (importantMessage.LockApp)
                 {
-                    Xamarin.Forms.Application.Current.MainPage = new NavigationPage(new LoadPage());
+                    Xamarin.Forms.Application.Current.MainPage = App.MainNavigation = new NavigationPage(new LoadPage());
                     return;
                 }
             }
