@@ -10,7 +10,6 @@ using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 
-using Rg.Plugins.Popup.Extensions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
