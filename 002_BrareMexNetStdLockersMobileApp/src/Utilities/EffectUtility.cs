@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Utilities;
 

@@ -154,12 +154,28 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
                 // Show
                 Model.Lockers = new System.Collections.ObjectModel.ObservableCollection<LockerOwnership>(data ?? new List<LockerOwnership>());
                 Model.Lockers.CollectionChange();
+                SetAddLockerButton(Model.Lockers.Count);
 
                 // Cleared after every reload because the previous selection refers to an object no
                 // longer in the new collection.
                 Model.LockerSelected = null;
                 Model.IsLoading      = false;
             });
+        }
+
+        /// <summary>
+        /// The toolbar's add-locker button, for a list that holds lockers (the empty list shows its
+        /// own button); 0 clears it.
+        /// </summary>
+        private void SetAddLockerButton(int lockerCount)
+        {
+            ToolbarItems.Clear();
+            if (lockerCount == 0)
+                return;
+
+            var addLocker = new ToolbarItem { Text = TranslationFactory.Translate("locker_add") };
+            addLocker.Clicked += AddLocker_Clicked;
+            ToolbarItems.Add(addLocker);
         }
 
         private async void Client_CodeResultReceived(bool success)
@@ -622,7 +638,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
                 HeightRequest = 36,
                 WidthRequest = 36
             };
-            shareButtonLayout.Children.Add(shareImage);
+            ((ICollection<View>)shareButtonLayout.Children).Add(shareImage);
 
             Frame sharesBadge = new Frame
             {
@@ -657,7 +673,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
             sharesCountLabel.SetBinding(Label.TextProperty, "Shares.Count");
             sharesCountLayout.Children.Add(sharesCountLabel);
             sharesBadge.Content = sharesCountLayout;
-            shareButtonLayout.Children.Add(sharesBadge);
+            ((ICollection<View>)shareButtonLayout.Children).Add(sharesBadge);
 
             shareLayout.Children.Add(shareButtonLayout);
 
