@@ -33,10 +33,10 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
             LockerOwnership locker = (sender as View).BindingContext as LockerOwnership;
 
             // The popup closes before the push, so the detail page opens without the popup left on
-            // top of it; a popup has no navigation of its own, so the app's one pushes it.
+            // top of it.
             Close();
             
-            await App.MainNavigation.PushAsync(new SharePages.ShareDetail(locker));
+            await Navigation.PushAsync(new SharePages.ShareDetail(locker));
         }
     }
 }
