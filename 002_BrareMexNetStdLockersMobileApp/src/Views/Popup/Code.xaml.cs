@@ -92,6 +92,16 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
             ShowKeyboard();
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+
+            // A closed popup stops answering the client, so the next popup's code is not
+            // handled twice.
+            App.client.ErrorReceived -= Client_ErrorReceived;
+            App.client.OpenLockerResultReceived -= Client_OpenLockerResultReceived;
+        }
+
         void ShowKeyboard()
         {
             // Toggles focus, so tapping the code area while typing hides the keyboard.
