@@ -133,7 +133,7 @@ public class StartAndSignInTests
         Assert.True(CrossPushNotification.Current.IsRegistered);
         Ui.WaitFor(() => app.ServerOutput.Contains("POST /Api/PushNotificationToken/Update"));
         Assert.True(app.ServerOutput.IndexOf("POST /Api/Login/Update") < app.ServerOutput.IndexOf("POST /Api/PushNotificationToken/Update"));
-        var pages = Ui.Run(() => tabs.Children.Select(c => ((NavigationPage)c).RootPage).ToList());
+        var pages = HeadlessPlatform.Run(() => tabs.Children.Select(c => ((NavigationPage)c).RootPage).ToList());
         Assert.IsType<ActivityPage>(pages[0]);
         Assert.IsType<ApiaryPage>(pages[1]);
         Assert.IsType<SharePage>(pages[2]);
@@ -149,7 +149,7 @@ public class StartAndSignInTests
         Ui.Run(() => tabs.CurrentPage = tabs.Children[0]);
         var activity = Ui.WaitForPage<ActivityPage>();
         Ui.Tap(Ui.All<StackLayout>(activity).First(s => s.GestureRecognizers.Any() && s.Children.FirstOrDefault() is RelativeLayout));
-        var menu = Ui.WaitForPage<Menu>();
+        var menu = Ui.WaitForPage<MobileApp.Views.Popup.Menu>();
         Ui.WaitFor(() => menu.Model.Items.Count == 5);
         lock (app.ServerOutput) app.ServerOutput.Clear();
         Ui.Tap(Ui.All<StackLayout>(menu).Last(s => s.GestureRecognizers.Any()));
