@@ -8,7 +8,7 @@ public class ContactBackgroundConverter : IValueConverter
     /// <summary>
     /// The resource key carries the theme, as in "ContactBackgroundColorDark". The parameter is
     /// expected to be a Frame bound to a Contact. The item is highlighted when value's string
-    /// equals its first phone.
+    /// equals its first phone number.
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
@@ -18,7 +18,7 @@ public class ContactBackgroundConverter : IValueConverter
         var frame = parameter as Frame;
         if (frame?.BindingContext != null)
         {
-            if (value.ToString() == (frame.BindingContext as Contact)?.Phones[0].ToString())
+            if (value.ToString() == (frame.BindingContext as Contact)?.Phones[0].PhoneNumber)
             {
                 return (Color)Application.Current.Resources[$"SelectedContactBackgroundColor{theme}"];
             }

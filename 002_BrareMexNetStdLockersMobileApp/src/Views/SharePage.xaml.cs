@@ -5,6 +5,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
     using BrareMex.NetStd.Lockers.MobileApp.Factories;
     using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
     using BrareMex.NetStd.Lockers.MobileApp.Views.SharePages;
+    using BrareMex.NetStd.Lockers.MobileApp.Views.ShareViews;
 
     using Xamarin.CommunityToolkit.Extensions;
     using Xamarin.Forms;
@@ -26,6 +27,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
             // Position doubles as the header's Grid column and as the carousel index it selects,
             // so each item's Position must be unique and match its carousel slot.
+            this.Model.SubPages.Add(new LockerShared());
+            this.Model.SubPages.Add(new AccountShares());
             this.Model.NavBar.Add(new NavBarItemViewModel { Title = TranslationFactory.Translate("share_withme_title"), Position = 0 });
             this.Model.NavBar.Add(new NavBarItemViewModel { Title = TranslationFactory.Translate("share_byme_title"), Position = 1 });
             // Highlights the first tab at start, since no PositionChanged fires for the initial

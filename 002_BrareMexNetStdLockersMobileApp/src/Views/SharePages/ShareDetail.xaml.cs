@@ -32,9 +32,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.SharePages
             Model.SubPages.Add(new LockerChoice(Model));
             Model.SubPages.Add(new UseChoice(Model));
             Model.SubPages.Add(new UserChoice(Model));
-            Model.NavBar.Add(new NavBarItemViewModel() { Position = 0, Title = TranslationFactory.Translate("share_menu_locker", null) });
-            Model.NavBar.Add(new NavBarItemViewModel() { Position = 1, Title = TranslationFactory.Translate("share_menu_use", null) });
-            Model.NavBar.Add(new NavBarItemViewModel() { Position = 2, Title = TranslationFactory.Translate("share_menu_user", null) });
+            Model.NavBar.Add(new NavBarItemViewModel() { Position = 0, Title = TranslationFactory.Translate("share_menu_locker") });
+            Model.NavBar.Add(new NavBarItemViewModel() { Position = 1, Title = TranslationFactory.Translate("share_menu_use") });
+            Model.NavBar.Add(new NavBarItemViewModel() { Position = 2, Title = TranslationFactory.Translate("share_menu_user") });
             Model.UpdateCarousel += Model_UpdateCarousel;
 
             Carousel.Position = 0;

@@ -55,7 +55,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.SharePages
 
             // At most four matches are shown, e.g. ten accounts containing "an" still display only
             // the first four.
-            Model.AccountsVisible = new ObservableCollection<AccountApiaryLink>(result.Take(4).ToList());
+            Model.AccountsVisible = new ObservableCollection<AccountApiaryLink>(result.Take(Constants.MaxContactInShareList).ToList());
         }
 
         private void ShareButton_Clicked(object sender, EventArgs e)
