@@ -8,7 +8,7 @@ public class ContactBackgroundConverter : IValueConverter
     /// <summary>
     /// The resource key carries the theme, as in "ContactBackgroundColorDark". The parameter is
     /// expected to be a Frame bound to a Contact. The item is highlighted when value's string
-    /// equals its first phone number.
+    /// equals its first phone.
     /// </summary>
     public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
