@@ -7,7 +7,6 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
     using BrareMex.NetStd.Lockers.MobileApp.Views.SharePages;
     using BrareMex.NetStd.Lockers.MobileApp.Views.ShareViews;
 
-    using Xamarin.CommunityToolkit.Extensions;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
