@@ -18,7 +18,7 @@ public class ContactBackgroundConverter : IValueConverter
         var frame = parameter as Frame;
         if (frame?.BindingContext != null)
         {
-            if (value.ToString() == (frame.BindingContext as Contact)?.Phones[0].PhoneNumber)
+            if (value.ToString() == (frame.BindingContext as Contact)?.Phones[0].ToString())
             {
                 return (Color)Application.Current.Resources[$"SelectedContactBackgroundColor{theme}"];
             }
