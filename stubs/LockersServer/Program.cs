@@ -326,7 +326,8 @@ On("POST", "Activity/Viewed", r =>
 
 app.Run();
 
-// One request: the signed-in account (bearer login key), route values, then form fields or JSON body properties by name.
+// One request: the signed-in account (bearer login key), route values, then form fields or JSON body properties by
+// name (exact first: the app's JSON can carry both a field and its property, e.g. isLoading and IsLoading).
 class Req
 {
     public HttpContext C = null!; public Account? Me; public string? Key; public IFormCollection? Form; public JsonNode? Body;
@@ -340,10 +341,10 @@ class Req
         r.Me = r.Key != null && db.Sessions.TryGetValue(r.Key, out var s) ? db.Acc(s.AccountId) : null;
         if (c.Request.HasFormContentType) r.Form = await c.Request.ReadFormAsync();
         else if (c.Request.ContentType?.Contains("json") == true)
-            try { r.Body = await JsonNode.ParseAsync(c.Request.Body, new JsonNodeOptions { PropertyNameCaseInsensitive = true }); } catch (JsonException) { }
+            try { r.Body = await JsonNode.ParseAsync(c.Request.Body); } catch (JsonException) { }
         return r;
     }
     public string? this[string k] => C.Request.RouteValues.TryGetValue(k, out var v) ? v?.ToString()
         : Form != null && Form.TryGetValue(k, out var f) ? f.ToString()
-        : Body is JsonObject o && o[k] is JsonValue j ? (j.GetValueKind() == JsonValueKind.String ? j.GetValue<string>() : j.ToJsonString()) : null;
+        : Body is JsonObject o && (o[k] ?? o.FirstOrDefault(p => string.Equals(p.Key, k, StringComparison.OrdinalIgnoreCase)).Value) is JsonValue j ? (j.GetValueKind() == JsonValueKind.String ? j.GetValue<string>() : j.ToJsonString()) : null;
 }

@@ -33,6 +33,7 @@ public sealed class AppFixture : IDisposable
     {
         var home = Directory.CreateTempSubdirectory("lockers-tests").FullName;
         Environment.SetEnvironmentVariable("HOME", home);
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify));
         Environment.SetEnvironmentVariable("ESSENTIALS_DATA_DIR", Path.Combine(home, "essentials"));
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -63,6 +64,7 @@ public sealed class AppFixture : IDisposable
 
     public void Dispose()
     {
+        File.WriteAllLines(Path.Combine(Path.GetTempPath(), "lockers-tests-shown.txt"), HeadlessPlatform.Shown);
         server.Kill(true);
     }
 }

@@ -28,8 +28,8 @@ public class StartAndSignInTests
         Assert.Contains("[page] LoadPage", lines);
         Assert.Contains(lines, l => l.StartsWith("[alert] Connexion impossible"));
         // The retry after the server came up loaded the store and went on to the sign-in page.
-        Assert.True(File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("HOME")!, "Translation.json")).Length > 100);
-        Assert.Equal("Connexion", TranslationFactory.Translate("login_button"));
+        Assert.True(File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Translation.json")).Length > 100);
+        Assert.Equal("Se connecter", TranslationFactory.Translate("login_button"));
         Session.SignedOut();
     }
 
