@@ -112,11 +112,7 @@ public static class Ui
 
     public static void Click(Button button) => HeadlessPlatform.Run(() => ((IButtonController)button).SendClicked());
 
-    public static void Tap(View view, int taps = 1) => HeadlessPlatform.Run(() =>
-    {
-        var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
-        for (var i = 0; i < taps; i++) tap.SendTapped(view);
-    });
+    public static void Tap(View view) => HeadlessPlatform.Run(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
 
     public static void Run(Action action) => HeadlessPlatform.Run(action);
 
