@@ -1,5 +1,6 @@
 // Stands in for the Xamarin.Forms Android platform (Forms.Init, FormsAppCompatActivity.LoadApplication and the
-// renderers' lifecycle): one main thread, Appearing/Disappearing of visible pages, dialogs answered from a queue.
+// renderers' lifecycle): one main thread, Appearing/Disappearing of visible pages, dialogs answered from a queue,
+// the item views of ItemsViews on shown pages (HeadlessItems).
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
@@ -172,6 +173,7 @@ namespace Xamarin.Forms.Headless
             foreach (var p in fresh)
             {
                 p.IsPlatformEnabled = true;
+                HeadlessItems.Watch(p);
                 Show(p == popup ? "popup" : "page", p.GetType().Name);
             }
             // Appearing may navigate again (and refresh again); a page no longer visible by then is skipped.
