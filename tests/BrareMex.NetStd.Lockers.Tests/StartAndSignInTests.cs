@@ -99,11 +99,11 @@ public class StartAndSignInTests
         var popup = Ui.WaitForPage<ForgottenPassword>();
         Ui.Run(() => popup.Model.Email = "nobody@example.com");
         Ui.Click(Ui.All<Button>(popup).Single());
-        Ui.WaitFor(() => Ui.Shown("[alert] " + TranslationFactory.Translate("error_occurred")));
+        Ui.WaitFor(() => Ui.Shown("| " + TranslationFactory.Translate("error_occurred")));
         Assert.IsType<ForgottenPassword>(Ui.Current());
         Ui.Run(() => popup.Model.Email = "user@example.com");
         Ui.Click(Ui.All<Button>(popup).Single());
-        Ui.WaitFor(() => Ui.Shown("[alert] " + TranslationFactory.Translate("passwordforgotten_emailsent")));
+        Ui.WaitFor(() => Ui.Shown("| " + TranslationFactory.Translate("passwordforgotten_emailsent")));
         Ui.WaitForPage<LoginPage>();
     }
 
