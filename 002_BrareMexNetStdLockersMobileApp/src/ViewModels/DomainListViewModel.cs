@@ -1,4 +1,3 @@
-using Adviser.NetStd.Library.Component.Mobile.Page.ViewModel;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
 using BrareMex.NetStd.Lockers.MobileApp.Models.DataModels;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -13,7 +12,13 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
         /// property change.
         /// </summary>
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(NotActivated))]
         public ObservableCollection<EmailAddress> domains = new ObservableCollection<EmailAddress>();
+
+        /// <summary>
+        /// The warning of the first address not yet activated, null when all are.
+        /// </summary>
+        public string? NotActivated => Domains.FirstOrDefault(d => !d.Enabled)?.NotActivated;
 
         /// <summary>
         /// Starts with an empty domain list.

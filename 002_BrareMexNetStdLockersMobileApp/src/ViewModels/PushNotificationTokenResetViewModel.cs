@@ -1,4 +1,3 @@
-using Adviser.NetStd.Library.Component.Mobile.Page.ViewModel;
 using BrareMex.NetStd.Lockers.MobileApp.Models;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels

@@ -158,14 +158,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
             locker.Loading = false;
 
-            await App.client.CodeRequest(new CodeRequestWebSocketModel
-            {
-                LockerOwnershipId = locker.Id,
-                DestinationId = locker.ApiaryId
-            });
-
             // Each tap builds a new App.client, so these handlers belong to that client only. They
-            // are attached after the request has been sent.
+            // are attached before the request is sent, so the reply cannot come first.
             App.client.ErrorReceived += async (s) =>
             {
                 ToastFactory.ToastError(TranslationFactory.Translate("apiary_unavailable"));
@@ -174,8 +168,14 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
             App.client.CodeResultReceived += async (s) =>
             {
-                await PopupNavigation.Instance.PushAsync(new Code(locker, result: true));
+                await PopupNavigation.Instance.PushAsync(new Code(locker, disconnectClientOnClose: true));
             };
+
+            await App.client.CodeRequest(new CodeRequestWebSocketModel
+            {
+                LockerOwnershipId = locker.Id,
+                DestinationId = locker.ApiaryId
+            });
         }
 
         private void Post_Scrolled(object sender, ItemsViewScrolledEventArgs e)

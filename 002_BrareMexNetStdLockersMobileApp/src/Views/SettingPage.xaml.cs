@@ -10,6 +10,7 @@ using Xamarin.Forms.Xaml;
 
 namespace BrareMex.NetStd.Lockers.MobileApp.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingPage : ContentPage
     {
         public SettingViewModel Model { get; set; } = new();
