@@ -49,6 +49,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Models.Core
         [ObservableProperty]
         BadgeTypes type;
 
+        /// <summary>
+        /// Alignement des textes dans la liste
+        /// </summary>
+        public Xamarin.Forms.TextAlignment TextAlignment => Xamarin.Forms.TextAlignment.Start;
+
         #endregion
     }
 }
