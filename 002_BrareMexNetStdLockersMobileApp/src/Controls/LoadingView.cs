@@ -11,7 +11,7 @@ public class LoadingView : ContentView
     {
         var indicator = new ActivityIndicator { Color = (Color)Application.Current.Resources["MainColor"] };
         indicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsLoading");
-        SetBinding(IsVisibleProperty, "IsLoading");
+        this.SetBinding(IsVisibleProperty, "IsLoading");
         Content = indicator;
     }
 }

@@ -10,14 +10,14 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
         /// not sent.
         /// </summary>
         [ObservableProperty]
-        [FormPostHttpProperty]
+        [property: FormPostHttpProperty]
         string phoneCode;
 
         /// <summary>
         /// Posted alongside PhoneCode as a separate field.
         /// </summary>
         [ObservableProperty]
-        [FormPostHttpProperty]
+        [property: FormPostHttpProperty]
         string phoneNumber;
 
         [ObservableProperty]
