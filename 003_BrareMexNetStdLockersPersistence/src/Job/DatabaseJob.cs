@@ -23,12 +23,11 @@ namespace BrareMex.NetStd.Lockers.PersistenceMobile.Job
         }
 
         /// <summary>
-        /// The write is not awaited by callers, so a Find issued right after Save may read the old
-        /// file, and any write error is lost.
+        /// Written before it returns, so a Find issued right after Save reads the new file.
         /// </summary>
-        public async void Save<T>(List<T> datas)
+        public void Save<T>(List<T> datas)
         {
-            await File.WriteAllTextAsync(GetFilePath(typeof(T)), JsonConvert.SerializeObject(datas));
+            File.WriteAllText(GetFilePath(typeof(T)), JsonConvert.SerializeObject(datas));
         }
 
         public async Task<List<T>> Find<T>() where T: new() 
