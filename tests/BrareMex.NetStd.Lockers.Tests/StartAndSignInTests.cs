@@ -150,10 +150,12 @@ public class StartAndSignInTests
         Ui.Tap(Ui.All<StackLayout>(activity).First(s => s.GestureRecognizers.Any() && s.Children.FirstOrDefault() is RelativeLayout));
         var menu = Ui.WaitForPage<MobileApp.Views.Popup.Menu>();
         Ui.WaitFor(() => menu.Model.Items.Count == 5);
-        lock (app.ServerOutput) app.ServerOutput.Clear();
+        var key = SecureStorage.GetAsync(Constants.SecureStorageLoginKey).Result;
         Ui.Tap(Ui.All<StackLayout>(menu).Last(s => s.GestureRecognizers.Any()));
         Ui.WaitForPage<LoginPage>(30000);
-        Assert.Contains("POST /Api/Login/Logout", app.ServerOutput);
+        using var client = new HttpClient();
+        client.DefaultRequestHeaders.Authorization = new("Bearer", key);
+        Assert.Equal(System.Net.HttpStatusCode.Unauthorized, client.GetAsync(app.ServerUrl + "/Api/Login/GetCurrent/").Result.StatusCode);
         Assert.Null(SecureStorage.GetAsync(Constants.SecureStorageLoginKey).Result);
         Assert.Null(UserFactory.CurrentUser);
     }

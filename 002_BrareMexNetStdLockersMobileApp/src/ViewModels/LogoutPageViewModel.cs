@@ -11,7 +11,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
         /// Both attributes apply: the toolkit generates LoginKey with notification, and the key is
         /// posted on sign-out.
         /// </summary>
-        [FormPostHttpProperty]
+        [property: FormPostHttpProperty]
         [ObservableProperty]
         private string loginKey;
 
