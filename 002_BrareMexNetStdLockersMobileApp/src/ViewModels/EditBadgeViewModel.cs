@@ -8,10 +8,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
 {
 	public partial class EditBadgeViewModel : AbstractViewModel
 	{
-		/// <summary>
-		/// Edits to the collection notify bound lists; replacing the property raises no event.
-		/// </summary>
-		public ObservableCollection<Badge> Badges { get; set; } = new();
+		[ObservableProperty]
+		private ObservableCollection<Badge> badges = new();
 
 	}
 }
