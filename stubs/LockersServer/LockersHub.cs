@@ -23,10 +23,10 @@ public class LockersHub(Db db, IHubContext<LockersHub> hubContext) : Hub
         LockerId = l.Id, SourceId = l.ApiaryId, l.BoardIdentifiant, l.Pin, s.SensorType
     };
 
-    async Task Locked(Func<Task> f)
+    async Task Locked(Func<Task> f, string? to = null)
     {
         await Db.Gate.WaitAsync();
-        try { if (ApiaryId == null) await Clients.Caller.SendAsync("Error", Unauthorized); else await f(); }
+        try { if ((to ?? ApiaryId) == null) await Clients.Caller.SendAsync("Error", Unauthorized); else await f(); }
         finally { Db.Gate.Release(); }
     }
 
@@ -42,9 +42,10 @@ public class LockersHub(Db db, IHubContext<LockersHub> hubContext) : Hub
         });
     }
 
-    Ownership? Allowed(HubMessage m) => db.Own(m.LockerOwnershipId) is { } o && db.Usable(o) && db.Lock(o.LockerId)?.ApiaryId == ApiaryId ? o : null;
+    Ownership? Allowed(HubMessage m) => db.Own(m.LockerOwnershipId) is { } o && db.Usable(o) && db.Lock(o.LockerId)?.ApiaryId == (m.DestinationId ?? ApiaryId) ? o : null;
 
-    public Task CodeRequest(HubMessage m) => Locked(() => Allowed(m) != null ? Clients.Caller.SendAsync("CodeResult", true) : Clients.Caller.SendAsync("Error", Unauthorized));
+    // A code request names its apiary (DestinationId), so it is answered even before the caller's Login arrives.
+    public Task CodeRequest(HubMessage m) => Locked(() => Allowed(m) != null ? Clients.Caller.SendAsync("CodeResult", true) : Clients.Caller.SendAsync("Error", Unauthorized), m.DestinationId);
 
     public Task OpenLocker(HubMessage m) => Locked(async () =>
     {

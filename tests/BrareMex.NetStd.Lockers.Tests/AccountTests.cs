@@ -30,6 +30,16 @@ public class AccountTests
 
     public AccountTests(AppFixture app) => this.app = app;
 
+    /// <summary>
+    /// True once the app shows a line starting with text more times than it had when this was called.
+    /// </summary>
+    private static Func<bool> Next(string text)
+    {
+        int Count() => HeadlessPlatform.Shown.Count(l => l.StartsWith(text));
+        var before = Count();
+        return () => Count() > before;
+    }
+
     private void Clear() { lock (app.ServerOutput) app.ServerOutput.Clear(); }
 
     private int Sent(string line) { lock (app.ServerOutput) return app.ServerOutput.Count(l => l == line); }
@@ -91,7 +101,8 @@ public class AccountTests
         Ui.WaitFor(() => !model.IsLoading && model.Posts.Count == 2 && model.FavouriteLockers.Any(l => l.Id == "own-user-a01"));
         Assert.Equal(app.Get("Activity/Find", U, P).Select(a => (string)a["Id"]), model.Activities.Select(a => a.Id));
         var old = model.Activities.Single(a => a.Id == "act-3");
-        Assert.Contains(Ui.All<Label>(activity), l => l.Text == old.DateHourText && old.DateHourText.Contains('2') && !old.DateHourText.Contains('/'));
+        // Two days ago: a relative text, neither the absolute date of older ones nor the "just now" of the last minute.
+        Assert.Contains(Ui.All<Label>(activity), l => l.Text == old.DateHourText && !l.Text.StartsWith(old.DateHour.ToShortDateString()) && l.Text != TranslationFactory.Translate("nowago"));
 
         var position = model.PostPosition;
         Ui.WaitFor(() => model.PostPosition != position, 8000);
@@ -162,9 +173,10 @@ public class AccountTests
         Ui.Click(Ui.All<Button>((Element)((IListViewController)list).HeaderElement).Single());
         var add = Ui.WaitForPage<AddDomain>();
         Ui.Run(() => add.model.Email = "jean@perso.example");
+        var added = Next("[alert] " + TranslationFactory.Translate("adddomain_success_title"));
         Ui.Click(Ui.All<Button>(add).Single());
         Ui.WaitFor(() => Ui.Current() is DomainPage && page.Model.Domains.Any(d => d.Email == "jean@perso.example"));
-        Assert.True(Ui.Shown("[alert] " + TranslationFactory.Translate("adddomain_success_title")));
+        Assert.True(added());
         Assert.Contains(app.Get("EmailAddress/Find", U, P), e => (string)e["Email"] == "jean@perso.example");
 
         var item = page.Model.Domains.Single(d => d.Email == "jean@perso.example");
@@ -197,8 +209,9 @@ public class AccountTests
         Assert.Equal("Compte", page.Model.Firstname);
 
         Ui.Run(() => page.Model.Name = "Leroy");
+        var saved = Next("[toast] " + TranslationFactory.Translate("account_saved"));
         Ui.Click(Ui.All<Button>(page).Single());
-        Ui.WaitFor(() => Ui.Shown("[toast] " + TranslationFactory.Translate("account_saved")));
+        Ui.WaitFor(saved);
         Assert.Equal("Leroy", (string)app.Get("Login/GetCurrent/", "camille@example.com", "camille")["Name"]);
 
         Clear();
@@ -275,9 +288,9 @@ public class AccountTests
         Register("zoe@example.com", "zoe");
         var page = FromMenu<SettingPage>(Session.SignedIn("zoe@example.com", "zoe"), 3);
         var delete = HeadlessPlatform.Run(() => Ui.All<TableView>(page).Single().Root.SelectMany(s => s).OfType<ViewCell>().Select(c => c.View).OfType<Button>().Last());
-        HeadlessPlatform.ClearShown();
+        var refused = Next("[alert] " + TranslationFactory.Translate("error") + " | " + TranslationFactory.Translate("error_occurred"));
         Ui.Click(delete);
-        Ui.WaitFor(() => Ui.Shown("[alert] " + TranslationFactory.Translate("error") + " | " + TranslationFactory.Translate("error_occurred")));
+        Ui.WaitFor(refused);
         Assert.Equal("zoe@example.com", (string)app.Get("Login/GetCurrent/", "zoe@example.com", "zoe")["Email"]);
 
         Ui.Answer(TranslationFactory.Translate("deleteaccount_valid"));
@@ -332,6 +345,7 @@ public class AccountTests
         Assert.Equal(1, Sent("POST /Api/PushNotificationToken/Update"));
 
         var vibrations = Vibration.Vibrations.Count;
+        var denied = Next("[toast] " + TranslationFactory.Translate("notification_erroraccessdenied"));
         CrossPushNotification.Current.RaiseReceived(new Dictionary<string, object> { ["aps.alert.body"] = "Casier partagé", ["body"] = "autre texte" });
         CrossPushNotification.Current.RaiseReceived(new Dictionary<string, object> { ["body"] = "Casier ouvert" });
         Assert.Equal(vibrations + 2, Vibration.Vibrations.Count);
@@ -339,6 +353,60 @@ public class AccountTests
         Assert.False(Ui.Shown("[toast] autre texte"));
 
         CrossPushNotification.Current.RaiseError(PushNotificationErrorType.PermissionDenied, "denied");
-        Assert.True(Ui.Shown("[toast] " + TranslationFactory.Translate("notification_erroraccessdenied")));
+        Assert.True(denied());
+    }
+
+    [Fact]
+    public void AccountPages_RefusedSave_WrongPhoneCode_CancelledPhoto_RefusedAddress_SilentNotification()
+    {
+        Register("lou@example.com", "lou");
+        var tabs = Session.SignedIn("lou@example.com", "lou");
+        var page = FromMenu<AccountPage>(tabs, 2);
+        Ui.WaitFor(() => page.Model.Email == "lou@example.com");
+        Clear();
+        var refused = Next("[alert] " + TranslationFactory.Translate("save") + " | " + TranslationFactory.Translate("error_occurred"));
+        Ui.Run(() => { page.Model.Password = "un"; page.Model.ConfirmPassword = "deux"; });
+        Ui.Click(Ui.All<Button>(page).Single());
+        Ui.WaitFor(refused);
+        Assert.Equal("lou@example.com", (string)app.Get("Login/GetCurrent/", "lou@example.com", "lou")["Email"]); // the password still signs in
+
+        Ui.Run(() => { page.Model.Password = page.Model.ConfirmPassword = null; page.Model.PhoneNumber = "+33622222222"; });
+        Ui.Click(Ui.All<Button>(page).Single());
+        var popup = Ui.WaitForPage<UpdatePhoneNumberPopup>();
+        Ui.WaitFor(() => app.ServerOutput.Any(l => l.StartsWith("SMS to +33622222222")));
+        var wrong = app.ServerOutput.First(l => l.StartsWith("SMS to")).EndsWith("00000000") ? "11111111" : "00000000";
+        var wrongToast = Next("[toast] Le code saisi n'est pas correct");
+        Ui.Run(() => Ui.All<Entry>(popup).Single().Text = wrong);
+        Ui.WaitFor(wrongToast);
+        Assert.Same(popup, Ui.Current());
+        Assert.Null((string)app.Get("Login/GetCurrent/", "lou@example.com", "lou")["PhoneNumber"]);
+        Ui.Run(popup.SendBackgroundClick);
+
+        MediaPicker.PhotoPath = null;
+        var loading = Next("[loading]");
+        Ui.Answer(TranslationFactory.Translate("photo_camera"));
+        Ui.Tap(Ui.All<Frame>(page).First(f => f.GestureRecognizers.Any()));
+        Ui.Run(() => { });
+        Assert.Equal(0, Sent("POST /Api/Account/UpdateProfileIcon"));
+        Assert.False(loading());
+        Back(page);
+
+        var domains = FromMenu<DomainPage>(tabs, 1);
+        Ui.WaitFor(() => !domains.Model.IsLoading);
+        Ui.Click(Ui.All<Button>((Element)((IListViewController)Ui.All<RefreshListView>(domains).Single()).HeaderElement).Single());
+        var add = Ui.WaitForPage<AddDomain>();
+        Ui.Run(() => add.model.Email = "jean.dupont@univ.example");
+        var refusedAddress = Next("[alert] " + TranslationFactory.Translate("adddomain_error_title") + " | " + TranslationFactory.Translate("adddomain_error_message"));
+        Ui.Click(Ui.All<Button>(add).Single());
+        Ui.WaitFor(refusedAddress);
+        Assert.Same(add, Ui.Current());
+        Ui.Run(add.SendBackgroundClick);
+        Back(domains);
+
+        var vibrations = Vibration.Vibrations.Count;
+        var toasts = HeadlessPlatform.Shown.Count(l => l.StartsWith("[toast]"));
+        CrossPushNotification.Current.RaiseReceived(new Dictionary<string, object> { ["title"] = "sans texte" });
+        Assert.Equal(vibrations + 1, Vibration.Vibrations.Count);
+        Assert.Equal(toasts, HeadlessPlatform.Shown.Count(l => l.StartsWith("[toast]")));
     }
 }
