@@ -15,6 +15,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 using Menu = BrareMex.NetStd.Lockers.MobileApp.Views.Popup.Menu;
+using static BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory;
 
 namespace BrareMex.NetStd.Lockers.Tests;
 
@@ -30,9 +31,7 @@ public class AccountTests
 
     public AccountTests(AppFixture app) => this.app = app;
 
-    /// <summary>
-    /// True once the app shows a line starting with text more times than it had when this was called.
-    /// </summary>
+    /// <summary>True once the app shows one more line starting with text than it had at this call.</summary>
     private static Func<bool> Next(string text)
     {
         int Count() => HeadlessPlatform.Shown.Count(l => l.StartsWith(text));
@@ -44,19 +43,37 @@ public class AccountTests
 
     private int Sent(string line) { lock (app.ServerOutput) return app.ServerOutput.Count(l => l == line); }
 
-    /// <summary>
-    /// A form post on the server as the given account (none: anonymous), the way ApiJob sends it.
-    /// </summary>
+    /// <summary>A form post on the server as the given account (none: anonymous), as ApiJob sends it.</summary>
     private string Post(string path, string login, string password, Dictionary<string, string> form)
     {
         using var client = new HttpClient();
         if (login != null)
         {
-            var key = (string)JObject.Parse(client.PostAsync(app.ServerUrl + "/Api/Login/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["Login"] = login, ["Password"] = password })).Result.Content.ReadAsStringAsync().Result)["LoginKey"];
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", key);
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(Post("Login/Index", null, null, new() { ["Login"] = login, ["Password"] = password }))["LoginKey"]);
         }
         return client.PostAsync(app.ServerUrl + "/Api/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
     }
+
+    private JToken Get(string path, string login = U, string password = P) => app.Get(path, login, password);
+
+    private static bool Toggle(JToken links, int type) => (bool)links.Single(t => (int)t["NotificationType"] == type)["Toggle"];
+
+    /// <summary>Pulls the list down, as the user does, and waits for the reload to end.</summary>
+    private void Pull(ListView list, string request)
+    {
+        Clear();
+        Ui.Run(() => { list.IsRefreshing = true; ((IListViewController)list).SendRefreshing(); });
+        Ui.WaitFor(() => Sent(request) == 1 && !list.IsRefreshing);
+    }
+
+    private static ViewCell Cell(ListView list, int i) => HeadlessPlatform.Run(() => (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[i]);
+
+    private static List<T> Cells<T>(Page page) where T : Cell => HeadlessPlatform.Run(() => Ui.All<TableView>(page).Single().Root.SelectMany(s => s).OfType<T>().ToList());
+
+    /// <summary>The code the server texted to phone.</summary>
+    private string Sms(string phone) { lock (app.ServerOutput) return app.ServerOutput.LastOrDefault(l => l.StartsWith($"SMS to {phone}: code "))?.Split("code ")[1]; }
+
+    private static Button Header(ListView list) => Ui.All<Button>((Element)((IListViewController)list).HeaderElement).Single();
 
     private void Register(string email, string password) =>
         Post("Register/Index", null, null, new() { ["Email"] = email, ["Password"] = password, ["Name"] = "Test", ["Firstname"] = "Compte" });
@@ -67,9 +84,7 @@ public class AccountTests
         return Ui.WaitForPage<ActivityPage>();
     }
 
-    /// <summary>
-    /// Opens the activity header's menu and taps its item at index.
-    /// </summary>
+    /// <summary>Opens the activity header's menu.</summary>
     private static Menu OpenMenu(MainTabbedPage tabs)
     {
         var activity = ActivityTab(tabs);
@@ -95,14 +110,16 @@ public class AccountTests
     [Fact]
     public void Activity_ShowsPostsActivitiesAndFavourites_MarksAnActivityViewed_OpensThePostLinkAndTheCodePopup()
     {
-        if (!app.Get("Locker/FindFavourite", U, P).Any(l => (string)l["Id"] == "own-user-a01")) Post("Locker/Favourite", U, P, new() { ["Id"] = "own-user-a01" });
-        var activity = ActivityTab(Session.SignedIn());
+        if (!Get("Locker/FindFavourite").Any(l => (string)l["Id"] == "own-user-a01")) Post("Locker/Favourite", U, P, new() { ["Id"] = "own-user-a01" });
+        var tabs = Session.SignedIn();
+        Ui.Run(() => tabs.CurrentPage = tabs.Children[2]); // the activity tab reloads when it comes back
+        var activity = ActivityTab(tabs);
         var model = activity.Model;
-        Ui.WaitFor(() => !model.IsLoading && model.Posts.Count == 2 && model.FavouriteLockers.Any(l => l.Id == "own-user-a01"));
-        Assert.Equal(app.Get("Activity/Find", U, P).Select(a => (string)a["Id"]), model.Activities.Select(a => a.Id));
+        var ids = Get("Activity/Find").Select(a => (string)a["Id"]).ToList();
+        Ui.WaitFor(() => model.Posts.Count == 2 && model.FavouriteLockers.Any(l => l.Id == "own-user-a01") && model.Activities.Select(a => a.Id).SequenceEqual(ids));
         var old = model.Activities.Single(a => a.Id == "act-3");
         // Two days ago: a relative text, neither the absolute date of older ones nor the "just now" of the last minute.
-        Assert.Contains(Ui.All<Label>(activity), l => l.Text == old.DateHourText && !l.Text.StartsWith(old.DateHour.ToShortDateString()) && l.Text != TranslationFactory.Translate("nowago"));
+        Assert.Contains(Ui.All<Label>(activity), l => l.Text == old.DateHourText && !l.Text.StartsWith(old.DateHour.ToShortDateString()) && l.Text != Translate("nowago"));
 
         var position = model.PostPosition;
         Ui.WaitFor(() => model.PostPosition != position, 8000);
@@ -110,7 +127,7 @@ public class AccountTests
         var row = Ui.All<StackLayout>(activity).First(s => s.GestureRecognizers.Any() && s.BindingContext is Activity { Viewed: false });
         var id = ((Activity)row.BindingContext).Id;
         Ui.Tap(row);
-        Ui.WaitFor(() => (bool)app.Get("Activity/Find", U, P).Single(a => (string)a["Id"] == id)["Viewed"]);
+        Ui.WaitFor(() => (bool)Get("Activity/Find").Single(a => (string)a["Id"] == id)["Viewed"]);
 
         var opened = Browser.Opened.Count;
         foreach (var post in Ui.All<Frame>(activity).Where(f => f.BindingContext is Post)) Ui.Tap(post);
@@ -130,7 +147,7 @@ public class AccountTests
         SecureStorage.SetAsync("DomainViewed", "False").Wait();
         var tabs = Session.SignedIn();
         var menu = OpenMenu(tabs);
-        Assert.Equal(new[] { "menu_badges", "menu_emailaddress", "menu_myaccount", "menu_setting", "menu_logout" }.Select(TranslationFactory.Translate), menu.Model.Items.Select(i => i.Name));
+        Assert.Equal(new[] { "menu_badges", "menu_emailaddress", "menu_myaccount", "menu_setting", "menu_logout" }.Select(Translate), menu.Model.Items.Select(i => i.Name));
         Assert.Equal(new[] { false, true, false, false, false }, menu.Model.Items.Select(i => i.IconChip));
         Ui.Run(menu.SendBackgroundClick);
 
@@ -151,13 +168,10 @@ public class AccountTests
         var page = FromMenu<BadgePage>(Session.SignedIn(), 0);
         Ui.WaitFor(() => page.Model.Badges.Count == 2);
         var list = Ui.All<ListView>(page).Single();
-        var names = HeadlessPlatform.Run(() => page.Model.Badges.Select((_, i) => (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[i]).SelectMany(c => c.View.Descendants().OfType<Label>()).Select(l => l.Text).ToList());
+        var names = Enumerable.Range(0, 2).SelectMany(i => Ui.All<Label>(Cell(list, i).View)).Select(l => l.Text).ToList();
         Assert.Contains("Carte étudiant", names);
         Assert.Contains("Badge parking", names);
-
-        Clear();
-        Ui.Run(() => { list.IsRefreshing = true; ((IListViewController)list).SendRefreshing(); });
-        Ui.WaitFor(() => Sent("GET /Api/Badge/Find") == 1 && !list.IsRefreshing);
+        Pull(list, "GET /Api/Badge/Find");
         Back(page);
     }
 
@@ -167,36 +181,37 @@ public class AccountTests
         var page = FromMenu<DomainPage>(Session.SignedIn(), 1);
         Ui.WaitFor(() => page.Model.Domains.Count > 0);
         Assert.Equal("True", SecureStorage.GetAsync("DomainViewed").Result);
-        Assert.Equal(app.Get("EmailAddress/Find", U, P).Select(e => (string)e["Email"]), page.Model.Domains.Select(d => d.Email));
+        Assert.Equal(Get("EmailAddress/Find").Select(e => (string)e["Email"]), page.Model.Domains.Select(d => d.Email));
         var list = Ui.All<RefreshListView>(page).Single();
 
-        Ui.Click(Ui.All<Button>((Element)((IListViewController)list).HeaderElement).Single());
+        Ui.Click(Header(list));
         var add = Ui.WaitForPage<AddDomain>();
         Ui.Run(() => add.model.Email = "jean@perso.example");
-        var added = Next("[alert] " + TranslationFactory.Translate("adddomain_success_title"));
+        var added = Next("[alert] " + Translate("adddomain_success_title"));
         Ui.Click(Ui.All<Button>(add).Single());
         Ui.WaitFor(() => Ui.Current() is DomainPage && page.Model.Domains.Any(d => d.Email == "jean@perso.example"));
         Assert.True(added());
-        Assert.Contains(app.Get("EmailAddress/Find", U, P), e => (string)e["Email"] == "jean@perso.example");
+        Assert.Contains(Get("EmailAddress/Find"), e => (string)e["Email"] == "jean@perso.example");
 
         var item = page.Model.Domains.Single(d => d.Email == "jean@perso.example");
-        var cell = HeadlessPlatform.Run(() => (ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[page.Model.Domains.IndexOf(item)]);
-        Ui.Tap(Ui.All<Image>(cell.View).First(i => i.GestureRecognizers.Any()));
-        Assert.True(item.SubContentVisible);
+        var cell = Cell(list, page.Model.Domains.IndexOf(item));
+        var crash = Next("[crash]");
+        var arrow = Ui.All<Image>(cell.View).First(i => i.GestureRecognizers.Any());
+        Ui.Tap(arrow);
+        Assert.True(item.SubContentVisible && arrow.Rotation == 90);
         Clear();
         Ui.Click(Ui.All<Button>(cell.View).Single());
         Ui.WaitFor(() => Sent("POST /Api/EmailAddress/SendMail") == 1);
         Ui.WaitFor(() => app.ServerOutput.Contains("Mail to jean@perso.example: address confirmation"));
 
         var bin = HeadlessPlatform.Run(() => (Frame)((SwipeItemView)Ui.All<SwipeView>(cell.View).Single().RightItems[0]).Content);
-        Ui.Answer(TranslationFactory.Translate("yes"));
+        Ui.Answer(Translate("yes"));
         Ui.Tap(bin);
         Ui.WaitFor(() => !page.Model.Domains.Contains(item));
-        Assert.DoesNotContain(app.Get("EmailAddress/Find", U, P), e => (string)e["Email"] == "jean@perso.example");
+        Assert.DoesNotContain(Get("EmailAddress/Find"), e => (string)e["Email"] == "jean@perso.example");
 
-        Clear();
-        Ui.Run(() => { list.IsRefreshing = true; ((IListViewController)list).SendRefreshing(); });
-        Ui.WaitFor(() => Sent("GET /Api/EmailAddress/Find") == 1 && !list.IsRefreshing);
+        Pull(list, "GET /Api/EmailAddress/Find");
+        Assert.False(crash());
         Back(page);
     }
 
@@ -209,28 +224,27 @@ public class AccountTests
         Assert.Equal("Compte", page.Model.Firstname);
 
         Ui.Run(() => page.Model.Name = "Leroy");
-        var saved = Next("[toast] " + TranslationFactory.Translate("account_saved"));
+        var saved = Next("[toast] " + Translate("account_saved"));
         Ui.Click(Ui.All<Button>(page).Single());
         Ui.WaitFor(saved);
-        Assert.Equal("Leroy", (string)app.Get("Login/GetCurrent/", "camille@example.com", "camille")["Name"]);
+        Assert.Equal("Leroy", (string)Get("Login/GetCurrent/", "camille@example.com", "camille")["Name"]);
 
         Clear();
         Ui.Run(() => page.Model.PhoneNumber = "+33611111111");
         Ui.Click(Ui.All<Button>(page).Single());
         var popup = Ui.WaitForPage<UpdatePhoneNumberPopup>();
-        Ui.WaitFor(() => app.ServerOutput.Any(l => l.StartsWith("SMS to +33611111111: code ")));
-        var code = app.ServerOutput.First(l => l.StartsWith("SMS to")).Split("code ")[1];
-        Ui.Run(() => Ui.All<Entry>(popup).Single().Text = code);
+        Ui.WaitFor(() => Sms("+33611111111") != null);
+        Ui.Run(() => Ui.All<Entry>(popup).Single().Text = Sms("+33611111111"));
         Ui.WaitForPage<AccountPage>();
-        Assert.Equal("+33611111111", (string)app.Get("Login/GetCurrent/", "camille@example.com", "camille")["PhoneNumber"]);
+        Assert.Equal("+33611111111", (string)Get("Login/GetCurrent/", "camille@example.com", "camille")["PhoneNumber"]);
 
         var photo = Path.Combine(Path.GetTempPath(), "camille.png");
         using (var image = new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32>(600, 400)) SixLabors.ImageSharp.ImageExtensions.SaveAsPng(image, photo);
         MediaPicker.PhotoPath = photo;
-        Ui.Answer(TranslationFactory.Translate("photo_library"));
+        Ui.Answer(Translate("photo_library"));
         Ui.Tap(Ui.All<Frame>(page).First(f => f.GestureRecognizers.Any()));
         Ui.WaitFor(() => UserFactory.CurrentUser.ProfileIcon?.EndsWith("_camille.png") == true);
-        var icon = (string)app.Get("Login/GetCurrent/", "camille@example.com", "camille")["ProfileIcon"];
+        var icon = (string)Get("Login/GetCurrent/", "camille@example.com", "camille")["ProfileIcon"];
         Assert.Equal(UserFactory.CurrentUser.ProfileIcon, icon);
         using (var client = new HttpClient())
         using (var uploaded = SixLabors.ImageSharp.Image.Load(client.GetByteArrayAsync(icon).Result))
@@ -241,26 +255,27 @@ public class AccountTests
     [Fact]
     public void Settings_SwitchesFollowTheServerAndThePermission_AndTheMasterSwitchRegistersPush()
     {
-        Clear();
+        SecureStorage.SetAsync(Constants.PushNotificationTokenKey, "token-settings").Wait();
         var tabs = Session.SignedIn();
-        var on = app.Get("Account/GetPushNotification", U, P).Count(t => (bool)t["Toggle"]);
+        var on = Get("Account/GetPushNotification").Count(t => (bool)t["Toggle"]);
+        Clear();
         var page = FromMenu<SettingPage>(tabs, 3);
         var share = Ui.Find<SwitchCell>(page, "Switch_ShareLocker");
-        // Setting each switch from the server raises its change, which posts the same value back.
-        Ui.WaitFor(() => share.On && Sent("POST /Api/Account/EditPushNotification") >= on);
+        // Setting each switch as it appears raises its change: the types post their value back, the master switch the token.
+        Ui.WaitFor(() => share.On && Sent("POST /Api/Account/EditPushNotification") >= on && Sent("POST /Api/PushNotificationToken/Update") >= 1);
         Ui.Run(() => share.On = false);
-        Ui.WaitFor(() => !(bool)app.Get("Account/GetPushNotification", U, P).Single(t => (int)t["NotificationType"] == 4)["Toggle"]);
+        Ui.WaitFor(() => !Toggle(Get("Account/GetPushNotification"), 4));
         Back(page);
 
+        Clear();
         page = FromMenu<SettingPage>(tabs, 3);
-        Ui.WaitFor(() => page.Model.AccountNotificationLinks.Count == 11 && Ui.Find<SwitchCell>(page, "Switch_JoinGroup").On);
+        Ui.WaitFor(() => Ui.Find<SwitchCell>(page, "Switch_JoinGroup").On && Sent("POST /Api/PushNotificationToken/Update") >= 1);
         share = Ui.Find<SwitchCell>(page, "Switch_ShareLocker");
         Assert.False(share.On);
         Ui.Run(() => share.On = true);
-        Ui.WaitFor(() => (bool)app.Get("Account/GetPushNotification", U, P).Single(t => (int)t["NotificationType"] == 4)["Toggle"]);
+        Ui.WaitFor(() => Toggle(Get("Account/GetPushNotification"), 4));
 
-        var master = HeadlessPlatform.Run(() => Ui.All<TableView>(page).Single().Root.SelectMany(s => s).OfType<SwitchCell>().First());
-        SecureStorage.SetAsync(Constants.PushNotificationTokenKey, "token-settings").Wait();
+        var master = Cells<SwitchCell>(page).First();
         Clear();
         Ui.Run(() => master.On = false);
         Ui.WaitFor(() => Sent("POST /Api/PushNotificationToken/Remove") == 1);
@@ -275,7 +290,7 @@ public class AccountTests
         {
             page = FromMenu<SettingPage>(tabs, 3);
             Ui.WaitFor(() => page.Model.AccountNotificationLinks.Count == 11);
-            Assert.All(HeadlessPlatform.Run(() => Ui.All<TableView>(page).Single().Root.SelectMany(s => s).OfType<SwitchCell>().ToList()), s => Assert.False(s.On));
+            Assert.All(Cells<SwitchCell>(page), s => Assert.False(s.On));
             Assert.False(Ui.Find<SwitchCell>(page, "Switch_JoinGroup").IsEnabled);
         }
         finally { DeviceService.NotificationsAllowed = true; }
@@ -287,18 +302,17 @@ public class AccountTests
     {
         Register("zoe@example.com", "zoe");
         var page = FromMenu<SettingPage>(Session.SignedIn("zoe@example.com", "zoe"), 3);
-        var delete = HeadlessPlatform.Run(() => Ui.All<TableView>(page).Single().Root.SelectMany(s => s).OfType<ViewCell>().Select(c => c.View).OfType<Button>().Last());
-        var refused = Next("[alert] " + TranslationFactory.Translate("error") + " | " + TranslationFactory.Translate("error_occurred"));
+        var delete = (Button)Cells<ViewCell>(page).Last().View;
+        var refused = Next("[alert] " + Translate("error") + " | " + Translate("error_occurred"));
         Ui.Click(delete);
         Ui.WaitFor(refused);
-        Assert.Equal("zoe@example.com", (string)app.Get("Login/GetCurrent/", "zoe@example.com", "zoe")["Email"]);
+        Assert.Equal("zoe@example.com", (string)Get("Login/GetCurrent/", "zoe@example.com", "zoe")["Email"]);
 
-        Ui.Answer(TranslationFactory.Translate("deleteaccount_valid"));
+        Ui.Answer(Translate("deleteaccount_valid"));
         Ui.Click(delete);
         Ui.WaitForPage<LoginPage>(30000);
         Assert.Null(UserFactory.CurrentUser);
-        using var client = new HttpClient();
-        Assert.Equal(System.Net.HttpStatusCode.Unauthorized, client.PostAsync(app.ServerUrl + "/Api/Login/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["Login"] = "zoe@example.com", ["Password"] = "zoe" })).Result.StatusCode);
+        Assert.Equal("", Post("Login/Index", null, null, new() { ["Login"] = "zoe@example.com", ["Password"] = "zoe" })); // refused: no key
     }
 
     [Fact]
@@ -315,18 +329,18 @@ public class AccountTests
             HeadlessPlatform.OpenAppLink(new Uri(app.ServerUrl + "/" + identifiant));
             Ui.WaitFor(() => Sent("GET /Api/Apiary/GetByIdentifiant/" + identifiant + "/") == pages && PopupNavigation.Instance.PopupStack.Count(p => p is AppLink) == pages, 30000);
             var popup = (AppLink)Ui.Current();
-            Assert.Equal(string.Format(TranslationFactory.Translate("applink_content"), "Piscine municipale"), popup.model.ContentText);
+            Assert.Equal(string.Format(Translate("applink_content"), "Piscine municipale"), popup.model.ContentText);
             return popup;
         }
 
-        Ui.Click(Ui.All<Button>(Opened("PISC03")).Single(b => b.Text == TranslationFactory.Translate("no")));
+        Ui.Click(Ui.All<Button>(Opened("PISC03")).Single(b => b.Text == Translate("no")));
         Ui.WaitForPage<ApiaryPage>();
         Assert.Null(App.AppLink);
         Assert.Equal(0, Sent("POST /Api/Apiary/Associate"));
 
-        Ui.Click(Ui.All<Button>(Opened("PISC03")).Single(b => b.Text == TranslationFactory.Translate("yes")));
+        Ui.Click(Ui.All<Button>(Opened("PISC03")).Single(b => b.Text == Translate("yes")));
         Ui.WaitFor(() => Ui.Current() is ApiaryPage && apiaries.Model.Apiaries?.Any(a => a.Id == "api-pisc") == true, 30000);
-        Assert.Contains(app.Get("Apiary/FindByAccount/0/0", U, P), a => (string)a["Id"] == "api-pisc");
+        Assert.Contains(Get("Apiary/FindByAccount/0/0"), a => (string)a["Id"] == "api-pisc");
         Assert.Null(App.AppLink);
         Post("Apiary/Dissociate", U, P, new() { ["apiaryId"] = "api-pisc" });
     }
@@ -334,7 +348,10 @@ public class AccountTests
     [Fact]
     public void PushNotifications_TokenSentOnce_ReceivedVibratesAndToasts_OpenedResets_DeniedToasts()
     {
+        SecureStorage.SetAsync(Constants.PushNotificationTokenKey, "token-before").Wait();
+        Clear();
         Session.SignedIn();
+        if (Sent("POST /Api/Login/Index") > 0) Ui.WaitFor(() => Sent("POST /Api/PushNotificationToken/Update") == 1); // the sign-in's own
         Clear();
         CrossPushNotification.Current.RaiseTokenRefresh("token-push-test");
         Ui.WaitFor(() => Sent("POST /Api/PushNotificationToken/Update") == 1);
@@ -345,7 +362,7 @@ public class AccountTests
         Assert.Equal(1, Sent("POST /Api/PushNotificationToken/Update"));
 
         var vibrations = Vibration.Vibrations.Count;
-        var denied = Next("[toast] " + TranslationFactory.Translate("notification_erroraccessdenied"));
+        var denied = Next("[toast] " + Translate("notification_erroraccessdenied"));
         CrossPushNotification.Current.RaiseReceived(new Dictionary<string, object> { ["aps.alert.body"] = "Casier partagé", ["body"] = "autre texte" });
         CrossPushNotification.Current.RaiseReceived(new Dictionary<string, object> { ["body"] = "Casier ouvert" });
         Assert.Equal(vibrations + 2, Vibration.Vibrations.Count);
@@ -364,27 +381,27 @@ public class AccountTests
         var page = FromMenu<AccountPage>(tabs, 2);
         Ui.WaitFor(() => page.Model.Email == "lou@example.com");
         Clear();
-        var refused = Next("[alert] " + TranslationFactory.Translate("save") + " | " + TranslationFactory.Translate("error_occurred"));
+        var refused = Next("[alert] " + Translate("save") + " | " + Translate("error_occurred"));
         Ui.Run(() => { page.Model.Password = "un"; page.Model.ConfirmPassword = "deux"; });
         Ui.Click(Ui.All<Button>(page).Single());
         Ui.WaitFor(refused);
-        Assert.Equal("lou@example.com", (string)app.Get("Login/GetCurrent/", "lou@example.com", "lou")["Email"]); // the password still signs in
+        Assert.Equal("lou@example.com", (string)Get("Login/GetCurrent/", "lou@example.com", "lou")["Email"]); // the password still signs in
 
         Ui.Run(() => { page.Model.Password = page.Model.ConfirmPassword = null; page.Model.PhoneNumber = "+33622222222"; });
         Ui.Click(Ui.All<Button>(page).Single());
         var popup = Ui.WaitForPage<UpdatePhoneNumberPopup>();
-        Ui.WaitFor(() => app.ServerOutput.Any(l => l.StartsWith("SMS to +33622222222")));
-        var wrong = app.ServerOutput.First(l => l.StartsWith("SMS to")).EndsWith("00000000") ? "11111111" : "00000000";
+        Ui.WaitFor(() => Sms("+33622222222") != null);
+        var wrong = Sms("+33622222222") == "00000000" ? "11111111" : "00000000";
         var wrongToast = Next("[toast] Le code saisi n'est pas correct");
         Ui.Run(() => Ui.All<Entry>(popup).Single().Text = wrong);
         Ui.WaitFor(wrongToast);
         Assert.Same(popup, Ui.Current());
-        Assert.Null((string)app.Get("Login/GetCurrent/", "lou@example.com", "lou")["PhoneNumber"]);
+        Assert.Null((string)Get("Login/GetCurrent/", "lou@example.com", "lou")["PhoneNumber"]);
         Ui.Run(popup.SendBackgroundClick);
 
         MediaPicker.PhotoPath = null;
         var loading = Next("[loading]");
-        Ui.Answer(TranslationFactory.Translate("photo_camera"));
+        Ui.Answer(Translate("photo_camera"));
         Ui.Tap(Ui.All<Frame>(page).First(f => f.GestureRecognizers.Any()));
         Ui.Run(() => { });
         Assert.Equal(0, Sent("POST /Api/Account/UpdateProfileIcon"));
@@ -393,10 +410,10 @@ public class AccountTests
 
         var domains = FromMenu<DomainPage>(tabs, 1);
         Ui.WaitFor(() => !domains.Model.IsLoading);
-        Ui.Click(Ui.All<Button>((Element)((IListViewController)Ui.All<RefreshListView>(domains).Single()).HeaderElement).Single());
+        Ui.Click(Header(Ui.All<RefreshListView>(domains).Single()));
         var add = Ui.WaitForPage<AddDomain>();
         Ui.Run(() => add.model.Email = "jean.dupont@univ.example");
-        var refusedAddress = Next("[alert] " + TranslationFactory.Translate("adddomain_error_title") + " | " + TranslationFactory.Translate("adddomain_error_message"));
+        var refusedAddress = Next("[alert] " + Translate("adddomain_error_title") + " | " + Translate("adddomain_error_message"));
         Ui.Click(Ui.All<Button>(add).Single());
         Ui.WaitFor(refusedAddress);
         Assert.Same(add, Ui.Current());
