@@ -323,22 +323,25 @@ public class AccountTests
         var apiaries = Ui.WaitForPage<ApiaryPage>();
         // Every live page of the app subscribes to AppLinkDetected, so each one fetches and pushes its own popup.
         var pages = ((Delegate)typeof(App).GetField("AppLinkDetected", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).GetInvocationList().Length;
-        AppLink Opened(string identifiant)
+        AppLink Opened(string identifiant, string name, bool domainValid)
         {
             Clear();
             HeadlessPlatform.OpenAppLink(new Uri(app.ServerUrl + "/" + identifiant));
             Ui.WaitFor(() => Sent("GET /Api/Apiary/GetByIdentifiant/" + identifiant + "/") == pages && PopupNavigation.Instance.PopupStack.Count(p => p is AppLink) == pages, 30000);
             var popup = (AppLink)Ui.Current();
-            Assert.Equal(string.Format(Translate("applink_content"), "Piscine municipale"), popup.model.ContentText);
+            var labels = Ui.All<Label>(popup);
+            Assert.Contains(labels, l => l.Text == string.Format(Translate("applink_content"), name) && l.IsVisible);
+            // The domain line shows only when the user has no enabled address of the apiary's domain.
+            Assert.Contains(labels, l => l.Text == popup.model.ContentSubText && l.IsVisible != domainValid);
             return popup;
         }
 
-        Ui.Click(Ui.All<Button>(Opened("PISC03")).Single(b => b.Text == Translate("no")));
+        Ui.Click(Ui.All<Button>(Opened("LABO05", "Laboratoire privé", false)).Single(b => b.Text == Translate("no")));
         Ui.WaitForPage<ApiaryPage>();
         Assert.Null(App.AppLink);
         Assert.Equal(0, Sent("POST /Api/Apiary/Associate"));
 
-        Ui.Click(Ui.All<Button>(Opened("PISC03")).Single(b => b.Text == Translate("yes")));
+        Ui.Click(Ui.All<Button>(Opened("PISC03", "Piscine municipale", true)).Single(b => b.Text == Translate("yes")));
         Ui.WaitFor(() => Ui.Current() is ApiaryPage && apiaries.Model.Apiaries?.Any(a => a.Id == "api-pisc") == true, 30000);
         Assert.Contains(Get("Apiary/FindByAccount/0/0"), a => (string)a["Id"] == "api-pisc");
         Assert.Null(App.AppLink);
