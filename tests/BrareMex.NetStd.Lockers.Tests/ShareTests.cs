@@ -1,5 +1,4 @@
 using System.Net.Http.Headers;
-using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using BrareMex.NetStd.Lockers.MobileApp.Views;
@@ -184,16 +183,16 @@ public class ShareTests
         Ui.WaitFor(() => !model.Shares.Any(s => s.Link == link));
     }
 
-    private static SharePage OpenShareTab(string login = "user@example.com", string password = "password")
+    private static SharePage OpenShareTab()
     {
-        var tabs = Session.SignedIn(login, password);
+        var tabs = Session.SignedIn();
         Ui.Run(() => tabs.CurrentPage = tabs.Children[0]);
         Ui.Run(() => tabs.CurrentPage = tabs.Children[2]);
         return Ui.WaitForPage<SharePage>();
     }
 
     /// <summary>
-    /// A form post on the server as the given account; answers the share's link.
+    /// A form post on the server as the given account (none: anonymous); answers a share's link.
     /// </summary>
     private string Post(string path, string login, string password, Dictionary<string, string> form)
     {
