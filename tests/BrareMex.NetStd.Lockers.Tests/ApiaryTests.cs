@@ -34,17 +34,19 @@ public class ApiaryTests
         var model = page.Model;
         Ui.WaitFor(() => model.ApiaryLists.Count == 1 && model.AvailableApiaries.Count == 3);
         Assert.Equal("Université - Campus Cité", model.ApiaryLists[0].Header);
+        // The admin switch and the API address label are for admin accounts only.
+        Assert.False(HeadlessPlatform.Run(() => ((View)Ui.All<Switch>(page).Single().Parent).IsVisible));
         var lists = Ui.All<ListView>(page);
 
         // Dissociate: cancelled sends nothing; accepted empties the list and shows the available ones.
-        Shows("[confirm] Quitter le site", () => Served(() => Ui.Tap(Swipe(Cells(lists[1])[0]).RightItems.OfType<SwipeItemView>().Single().Content), "Apiary/Dissociate", expected: false));
+        Shows("[confirm] Quitter le site", () => Served(() => Ui.Tap(Item(Swipe(Cells(lists[1])[0]).RightItems)), "Apiary/Dissociate", expected: false));
         Ui.Answer("OK");
-        Served(() => Ui.Tap(Swipe(Cells(lists[1])[0]).RightItems.OfType<SwipeItemView>().Single().Content), "Apiary/Dissociate");
+        Served(() => Ui.Tap(Item(Swipe(Cells(lists[1])[0]).RightItems)), "Apiary/Dissociate");
         Ui.WaitFor(() => model.ApiaryLists.Count == 0 && model.AvailableApiaries.Count == 4 && model.AvailableApiariesVisible);
 
         // Associate from the available list's swipe.
         var bib = Cells(lists[0]).Single(c => ((Apiary)c.BindingContext).Id == "api-bib");
-        Served(() => Ui.Tap(Swipe(bib).LeftItems.OfType<SwipeItemView>().Single().Content), "Apiary/Associate");
+        Served(() => Ui.Tap(Item(Swipe(bib).LeftItems)), "Apiary/Associate");
         Ui.WaitFor(() => model.ApiaryLists.Count == 1 && model.AvailableApiaries.Count == 3);
 
         // AddApiary: nearest first, a second tap unselects, Add associates and the list reloads.
@@ -60,9 +62,10 @@ public class ApiaryTests
         Ui.Tap(pisc);
         Ui.Click(Ui.All<Button>(popup).Single());
         Ui.WaitFor(() => model.ApiaryLists.Count == 2 && Ui.Current() is ApiaryPage);
+        Assert.Equal(new[] { "Métropole - Sud", "Université - Campus Cité" }, model.ApiaryLists.Select(g => g.Header));
         Assert.Contains(app.Get("Apiary/FindByAccount/0/0", "paul@example.com", "paul"), a => (string)a["Id"] == "api-pisc");
         Ui.Answer("OK");
-        Ui.Tap(Swipe(Cells(lists[1]).Single(c => ((Apiary)c.BindingContext).Id == "api-pisc")).RightItems.OfType<SwipeItemView>().Single().Content);
+        Ui.Tap(Item(Swipe(Cells(lists[1]).Single(c => ((Apiary)c.BindingContext).Id == "api-pisc")).RightItems));
         Ui.WaitFor(() => model.ApiaryLists.Count == 1);
 
         // The add-domain button opens DomainPage with its popup.
@@ -70,6 +73,7 @@ public class ApiaryTests
         Ui.WaitForPage<AddDomain>();
         Ui.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync());
         Assert.IsType<DomainPage>(Ui.Current());
+        Geolocation.Current = null;
     }
 
     [Fact]
@@ -79,7 +83,13 @@ public class ApiaryTests
         Ui.WaitFor(() => detail.Model.Lockers.Count == 2);
         var before = Openings("paul@example.com", "paul", "B01");
         // The expiry line is drawn by the page's timer.
-        Assert.InRange(HeadlessPlatform.Run(() => detail.Model.Lockers.Single(l => l.Name == "A01").LineSizeBeforeExpiration.Value), 0.1, 9.9);
+        Ui.WaitFor(() => detail.Model.Lockers.Single(l => l.Name == "A01").LineSizeBeforeExpiration.Value is > 0.1 and < 9.9);
+
+        // Select, unselect: the title follows and Open shows only with a selection.
+        Ui.Tap(Swipe(Card(detail, "A01")).Content);
+        Ui.Tap(Swipe(Card(detail, "A01")).Content);
+        Assert.Equal("Bibliothèque centrale", detail.Title);
+        Assert.False(HeadlessPlatform.Run(() => Open(detail).IsVisible));
 
         var code = OpenCode(detail, "B01");
         var entries = Ui.All<DefaultEntry>(code);
@@ -157,7 +167,7 @@ public class ApiaryTests
         LockerOwnership A03() => HeadlessPlatform.Run(() => detail.Model.Lockers.Single(l => l.Name == "A03"));
 
         // Favourite from the swipe, then rename through the info popup.
-        Served(() => Ui.Tap(Swipe(Card(detail, "A03")).LeftItems.OfType<SwipeItemView>().Single().Content), "Locker/Favourite");
+        Served(() => Ui.Tap(Item(Swipe(Card(detail, "A03")).LeftItems)), "Locker/Favourite");
         Ui.WaitFor(() => A03().IsFavourite);
         Click(Ui.All<ImageButton>(detail).First(b => b.BindingContext == A03()));
         var info = Ui.WaitForPage<LockerDetail>();
@@ -178,7 +188,7 @@ public class ApiaryTests
 
         // Remove after confirmation gives the locker back.
         Ui.Answer("Oui");
-        Served(() => Ui.Tap(Swipe(Card(detail, "A03")).RightItems.OfType<SwipeItemView>().Single().Content), "Locker/Impute");
+        Served(() => Ui.Tap(Item(Swipe(Card(detail, "A03")).RightItems)), "Locker/Impute");
         Ui.WaitFor(() => detail.Model.Lockers.Count == 2);
     }
 
@@ -264,8 +274,10 @@ public class ApiaryTests
     {
         Ui.Tap(Swipe(Card(detail, name)).Content);
         Assert.Equal(name, detail.Title);
-        Ui.Click(Ui.All<Button>(detail).Single(b => b.Text == TranslationFactory.Translate("locker_open")));
+        Ui.Click(Open(detail));
     }
+
+    private static Button Open(ApiaryDetail detail) => Ui.All<Button>(detail).Single(b => b.Text == TranslationFactory.Translate("locker_open"));
 
     private static Code OpenCode(ApiaryDetail detail, string name)
     {
@@ -294,6 +306,8 @@ public class ApiaryTests
     // The locker's card: the container the template builds for it.
     private static View Card(ApiaryDetail detail, string name) =>
         Ui.All<StackLayout>(detail).First(s => s.Children.FirstOrDefault() is SwipeView && ((LockerOwnership)s.BindingContext).Name == name);
+
+    private static View Item(SwipeItems items) => ((SwipeItemView)items.Single()).Content;
 
     private static SwipeView Swipe(View cell) => HeadlessPlatform.Run(() => (SwipeView)((Layout<View>)cell).Children[0]);
 
