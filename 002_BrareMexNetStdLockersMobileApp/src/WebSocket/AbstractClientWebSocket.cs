@@ -97,9 +97,20 @@ namespace BrareMex.NetStd.Lockers.MobileApp.WebSocket
             Console.WriteLine($"WEB SOCKET ERROR : {error}");
         }
 
+        /// <summary>
+        /// The page that built this client may already be stopping it when the hub's login request
+        /// comes in; the send then fails like a failed start in Connect, instead of ending the app.
+        /// </summary>
         protected virtual async void Login()
         {
-            await Connection.SendAsync("Login", this.ClientWebSocketModel);
+            try
+            {
+                await Connection.SendAsync("Login", this.ClientWebSocketModel);
+            }
+            catch (InvalidOperationException ex)
+            {
+                Console.WriteLine("ERROR : " + ex.Message);
+            }
         }
 
         /// <summary>
