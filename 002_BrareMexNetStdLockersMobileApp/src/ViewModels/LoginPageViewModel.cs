@@ -11,6 +11,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
         private string password;
 
         /// <summary>
+        /// The sign-in form that LoginPage shows.
+        /// </summary>
+        public bool IsVisible { get; set; } = true;
+
+        /// <summary>
         /// Read on every access, so the image follows the current app theme, adding "_dark" only in
         /// dark mode.
         /// </summary>
