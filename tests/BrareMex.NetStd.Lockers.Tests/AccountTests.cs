@@ -43,17 +43,6 @@ public class AccountTests
 
     private int Sent(string line) { lock (app.ServerOutput) return app.ServerOutput.Count(l => l == line); }
 
-    /// <summary>A form post on the server as the given account (none: anonymous), as ApiJob sends it.</summary>
-    private string Post(string path, string login, string password, Dictionary<string, string> form)
-    {
-        using var client = new HttpClient();
-        if (login != null)
-        {
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(Post("Login/Index", null, null, new() { ["Login"] = login, ["Password"] = password }))["LoginKey"]);
-        }
-        return client.PostAsync(app.ServerUrl + "/Api/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-    }
-
     private JToken Get(string path, string login = U, string password = P) => app.Get(path, login, password);
 
     private static bool Toggle(JToken links, int type) => (bool)links.Single(t => (int)t["NotificationType"] == type)["Toggle"];
@@ -76,7 +65,7 @@ public class AccountTests
     private static Button Header(ListView list) => Ui.All<Button>((Element)((IListViewController)list).HeaderElement).Single();
 
     private void Register(string email, string password) =>
-        Post("Register/Index", null, null, new() { ["Email"] = email, ["Password"] = password, ["Name"] = "Test", ["Firstname"] = "Compte" });
+        app.Post("Register/Index", null, null, new() { ["Email"] = email, ["Password"] = password, ["Name"] = "Test", ["Firstname"] = "Compte" });
 
     private static ActivityPage ActivityTab(MainTabbedPage tabs)
     {
@@ -110,7 +99,7 @@ public class AccountTests
     [Fact]
     public void Activity_ShowsPostsActivitiesAndFavourites_MarksAnActivityViewed_OpensThePostLinkAndTheCodePopup()
     {
-        if (!Get("Locker/FindFavourite").Any(l => (string)l["Id"] == "own-user-a01")) Post("Locker/Favourite", U, P, new() { ["Id"] = "own-user-a01" });
+        if (!Get("Locker/FindFavourite").Any(l => (string)l["Id"] == "own-user-a01")) app.Post("Locker/Favourite", U, P, new() { ["Id"] = "own-user-a01" });
         var tabs = Session.SignedIn();
         Ui.Run(() => tabs.CurrentPage = tabs.Children[2]); // the activity tab reloads when it comes back
         var activity = ActivityTab(tabs);
@@ -312,7 +301,7 @@ public class AccountTests
         Ui.Click(delete);
         Ui.WaitForPage<LoginPage>(30000);
         Assert.Null(UserFactory.CurrentUser);
-        Assert.Equal("", Post("Login/Index", null, null, new() { ["Login"] = "zoe@example.com", ["Password"] = "zoe" })); // refused: no key
+        Assert.Equal("", app.Post("Login/Index", null, null, new() { ["Login"] = "zoe@example.com", ["Password"] = "zoe" })); // refused: no key
     }
 
     [Fact]
@@ -345,7 +334,7 @@ public class AccountTests
         Ui.WaitFor(() => Ui.Current() is ApiaryPage && apiaries.Model.Apiaries?.Any(a => a.Id == "api-pisc") == true, 30000);
         Assert.Contains(Get("Apiary/FindByAccount/0/0"), a => (string)a["Id"] == "api-pisc");
         Assert.Null(App.AppLink);
-        Post("Apiary/Dissociate", U, P, new() { ["apiaryId"] = "api-pisc" });
+        app.Post("Apiary/Dissociate", U, P, new() { ["apiaryId"] = "api-pisc" });
     }
 
     [Fact]

@@ -56,10 +56,24 @@ public sealed class AppFixture : IDisposable
     /// </summary>
     public JToken Get(string path, string login, string password)
     {
-        using var client = new HttpClient();
-        var key = (string)JObject.Parse(client.PostAsync(ServerUrl + "/Api/Login/Index", new FormUrlEncodedContent(new Dictionary<string, string> { ["Login"] = login, ["Password"] = password })).Result.Content.ReadAsStringAsync().Result)["LoginKey"];
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", key);
+        using var client = Client(login, password);
         return JToken.Parse(client.GetStringAsync(ServerUrl + "/Api/" + path).Result);
+    }
+
+    /// <summary>
+    /// A form post on the server as the given account (none: anonymous), the way ApiJob sends it.
+    /// </summary>
+    public string Post(string path, string login, string password, Dictionary<string, string> form)
+    {
+        using var client = Client(login, password);
+        return client.PostAsync(ServerUrl + "/Api/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    private HttpClient Client(string login, string password)
+    {
+        var client = new HttpClient();
+        if (login != null) client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(Post("Login/Index", null, null, new() { ["Login"] = login, ["Password"] = password }))["LoginKey"]);
+        return client;
     }
 
     public void Dispose()

@@ -26,8 +26,8 @@ public class ShareTests
     [Fact]
     public void ShareTab_ListsBothWays_ChipsFollowTheCarousel_OpensTheApiary_CopiesTheLink_RemovesAfterConfirmation()
     {
-        var withMe = Post("Share/Add", "paul@example.com", "paul", new() { ["Id"] = "own-paul-b01", ["ToAccountId"] = "acc-user", ["Comment"] = "tab" });
-        var byMe = Post("Share/Add", "user@example.com", "password", new() { ["Id"] = "own-user-c01", ["ToAccountId"] = "acc-paul", ["Comment"] = "tab" });
+        var withMe = Link("Share/Add", "paul@example.com", "paul", new() { ["Id"] = "own-paul-b01", ["ToAccountId"] = "acc-user", ["Comment"] = "tab" });
+        var byMe = Link("Share/Add", "user@example.com", "password", new() { ["Id"] = "own-user-c01", ["ToAccountId"] = "acc-paul", ["Comment"] = "tab" });
         var page = OpenShareTab();
         var shared = Ui.All<LockerShared>(page).Single();
         var mine = Ui.All<AccountShares>(page).Single();
@@ -101,8 +101,8 @@ public class ShareTests
         var names = new[] { "Roy", "Brun", "Lemaire", "Petitjean", "Fontaine-Leroy" };
         for (var i = 0; i < names.Length; i++)
         {
-            Post("Register/Index", null, null, new() { ["Email"] = $"zelie{i}@example.com", ["Password"] = "zelie", ["Name"] = names[i], ["Firstname"] = "Zélie" });
-            Post("Apiary/Associate", $"zelie{i}@example.com", "zelie", new() { ["apiaryId"] = "api-gare" });
+            app.Post("Register/Index", null, null, new() { ["Email"] = $"zelie{i}@example.com", ["Password"] = "zelie", ["Name"] = names[i], ["Firstname"] = "Zélie" });
+            app.Post("Apiary/Associate", $"zelie{i}@example.com", "zelie", new() { ["apiaryId"] = "api-gare" });
         }
         var detail = NewShare(OpenShareTab(), "C01");
         Ui.Click(Ui.All<Button>(Ui.All<UseChoice>(detail).Single()).Single());
@@ -192,14 +192,8 @@ public class ShareTests
     }
 
     /// <summary>
-    /// A form post on the server as the given account (none: anonymous); answers a share's link.
+    /// The link of a share added on the server as the given account.
     /// </summary>
-    private string Post(string path, string login, string password, Dictionary<string, string> form)
-    {
-        using var client = new HttpClient();
-        if (login != null) client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(client.PostAsync(app.ServerUrl + "/Api/Login/Index",
-            new FormUrlEncodedContent(new Dictionary<string, string> { ["Login"] = login, ["Password"] = password })).Result.Content.ReadAsStringAsync().Result)["LoginKey"]);
-        var answer = client.PostAsync(app.ServerUrl + "/Api/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-        return answer.StartsWith('{') ? (string)JObject.Parse(answer)["Link"] : answer;
-    }
+    private string Link(string path, string login, string password, Dictionary<string, string> form) =>
+        (string)JObject.Parse(app.Post(path, login, password, form))["Link"];
 }
