@@ -1,5 +1,4 @@
 using System.Net.Http.Headers;
-using System.Reflection;
 using BrareMex.NetStd.DemoMobile.Droid;
 using BrareMex.NetStd.Lockers.MobileApp;
 using BrareMex.NetStd.Lockers.MobileApp.Controls;
@@ -287,16 +286,28 @@ public class AccountTests
     }
 
     [Fact]
-    public void DeleteAccount_RefusedShowsTheErrorAlert_ConfirmedRemovesItAndSignsOut()
+    public void DeleteAccount_CancelledShowsNothing_RefusedShowsTheErrorAlert_ConfirmedRemovesItAndSignsOut()
     {
         Register("zoe@example.com", "zoe");
         var page = FromMenu<SettingPage>(Session.SignedIn("zoe@example.com", "zoe"), 3);
         var delete = (Button)Cells<ViewCell>(page).Last().View;
         var refused = Next("[alert] " + Translate("error") + " | " + Translate("error_occurred"));
+        Clear();
+        Ui.Click(delete);
+        Ui.Run(() => { });
+        Assert.False(refused());
+        Assert.Equal(0, Sent("POST /Api/Account/Remove"));
+
+        // The server no longer knows the app's session: the removal is refused.
+        app.Post("Login/Logout", null, null, new() { ["LoginKey"] = SecureStorage.GetAsync("LoginKey").Result });
+        Ui.Answer(Translate("deleteaccount_valid"));
         Ui.Click(delete);
         Ui.WaitFor(refused);
         Assert.Equal("zoe@example.com", (string)Get("Login/GetCurrent/", "zoe@example.com", "zoe")["Email"]);
 
+        Session.SignedOut();
+        page = FromMenu<SettingPage>(Session.SignedIn("zoe@example.com", "zoe"), 3);
+        delete = (Button)Cells<ViewCell>(page).Last().View;
         Ui.Answer(Translate("deleteaccount_valid"));
         Ui.Click(delete);
         Ui.WaitForPage<LoginPage>(30000);
@@ -310,13 +321,12 @@ public class AccountTests
         var tabs = Session.SignedIn();
         Ui.Run(() => tabs.CurrentPage = tabs.Children[1]);
         var apiaries = Ui.WaitForPage<ApiaryPage>();
-        // Every live page of the app subscribes to AppLinkDetected, so each one fetches and pushes its own popup.
-        var pages = ((Delegate)typeof(App).GetField("AppLinkDetected", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).GetInvocationList().Length;
+        // However many pages the app has built (three tabs at least), one link opens one popup.
         AppLink Opened(string identifiant, string name, bool domainValid)
         {
             Clear();
             HeadlessPlatform.OpenAppLink(new Uri(app.ServerUrl + "/" + identifiant));
-            Ui.WaitFor(() => Sent("GET /Api/Apiary/GetByIdentifiant/" + identifiant + "/") == pages && PopupNavigation.Instance.PopupStack.Count(p => p is AppLink) == pages, 30000);
+            Ui.WaitFor(() => Sent("GET /Api/Apiary/GetByIdentifiant/" + identifiant + "/") == 1 && PopupNavigation.Instance.PopupStack.Count(p => p is AppLink) == 1, 30000);
             var popup = (AppLink)Ui.Current();
             var labels = Ui.All<Label>(popup);
             Assert.Contains(labels, l => l.Text == string.Format(Translate("applink_content"), name) && l.IsVisible);

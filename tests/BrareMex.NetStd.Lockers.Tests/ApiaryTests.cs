@@ -83,7 +83,13 @@ public class ApiaryTests
         Ui.WaitFor(() => detail.Model.Lockers.Count == 2);
         var before = Openings("paul@example.com", "paul", "B01");
         // The expiry line is drawn by the page's timer.
-        Ui.WaitFor(() => detail.Model.Lockers.Single(l => l.Name == "A01").LineSizeBeforeExpiration.Value is > 0.1 and < 9.9);
+        var a01 = detail.Model.Lockers.Single(l => l.Name == "A01");
+        Ui.WaitFor(() => a01.LineSizeBeforeExpiration.Value is > 0.1 and < 9.9);
+        // A device clock behind the locker's creation time: the line is full, the space empty.
+        var crash = HeadlessPlatform.Shown.Count(l => l.StartsWith("[crash]"));
+        Ui.Run(() => a01.TimeCreated = DateTime.Now + (a01.Expiration - DateTime.Now) / 2);
+        Ui.WaitFor(() => a01.LineSizeBeforeExpiration.Value == 10 && a01.SpaceLineSizeBeforeExpiration.Value == 0);
+        Assert.Equal(crash, HeadlessPlatform.Shown.Count(l => l.StartsWith("[crash]")));
 
         // Select, unselect: the title follows and Open shows only with a selection.
         Ui.Tap(Swipe(Card(detail, "A01")).Content);
@@ -110,6 +116,16 @@ public class ApiaryTests
         // The board reports the door open, then closed again: the card's lock icon follows the hub.
         Ui.WaitFor(() => LockIcon(detail, "B01") == "lockclose");
         Ui.WaitFor(() => LockIcon(detail, "B01") == "lockopen", 15000);
+
+        // Once the page is closed its timer stops drawing the expiry lines.
+        a01 = detail.Model.Lockers.Single(l => l.Name == "A01");
+        Ui.Run(() => detail.Navigation.PopAsync());
+        Ui.WaitForPage<ApiaryPage>();
+        Thread.Sleep(200);
+        var redrawn = 0;
+        a01.PropertyChanged += (s, e) => redrawn++;
+        Thread.Sleep(500);
+        Assert.Equal(0, redrawn);
     }
 
     [Fact]
@@ -148,6 +164,33 @@ public class ApiaryTests
         Ui.Run(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync());
         App.client.Disconnect().Wait();
         Shows("[toast] Site indisponible", () => OpenButton(detail, "B01"));
+
+        // A board hub that can't be reached: the client retries while the page keeps answering.
+        Served(() => Ui.Run(() => detail.Navigation.PopAsync()), "Apiary/FindAvailable");
+        Ui.WaitFor(() => !page.Model.IsLoading);
+        var bib = (Apiary)Cells(Ui.All<ListView>(page)[1]).First(c => ((Apiary)c.BindingContext).Id == "api-bib").BindingContext;
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        Ui.Run(() => bib.CanalUrlConnection = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}/LockersHub");
+        listener.Stop();
+        var previous = App.client;
+        Ui.Tap(Swipe(Cells(Ui.All<ListView>(page)[1]).First(c => c.BindingContext == bib)).Content);
+        detail = Ui.WaitForPage<ApiaryDetail>();
+        Ui.WaitFor(() => App.client != previous && detail.Model.Lockers.Count == 5);
+        var unreachable = App.client;
+        try
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 2000)
+            {
+                var answer = System.Diagnostics.Stopwatch.StartNew();
+                Ui.Run(() => { });
+                Assert.True(answer.ElapsedMilliseconds < 1000, "the main thread was blocked");
+                Thread.Sleep(50);
+            }
+            Shows("[toast] Site indisponible", () => OpenButton(detail, "B01"));
+        }
+        finally { unreachable.reconnect = false; }
     }
 
     [Fact]

@@ -12,9 +12,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         {
             get
             {
-                // Blocks on the secure-storage read with .Result, so every read of ApiUrl waits
-                // synchronously for storage.
-                string? value = SecureStorageFactory.Get("ApiUrlKey").Result;
+                // Waits synchronously for storage; the read runs on the thread pool, so a caller on
+                // the UI thread does not block the context the read's continuation needs.
+                string? value = Task.Run(() => SecureStorageFactory.Get("ApiUrlKey")).Result;
                 // An empty or missing stored value falls back to the built-in base URL, so ApiUrl
                 // is never empty.
                 return string.IsNullOrEmpty(value) ? "https://api.lockers-service.example/Api/" : value!;
@@ -27,7 +27,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         {
             // A null response means the request failed or timed out, and the caller gets
             // default(T).
-            var response = await PostAsync(url, datas);
+            using var response = await PostAsync(url, datas);
 
             if (response is not null)
             {
@@ -48,8 +48,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
                 url = ApiUrl + url;
             }
 
-            // A new client with a 10-second timeout per call.
-            HttpClient httpClient = new()
+            // A new client with a 10-second timeout per call, disposed when the call returns (the
+            // response body is already buffered).
+            using HttpClient httpClient = new()
             {
                 Timeout = new System.TimeSpan(0, 0, 10)
             };

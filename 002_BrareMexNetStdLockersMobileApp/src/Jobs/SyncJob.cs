@@ -27,7 +27,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
 
             try
             {
-                HttpClient httpClient = await GetClient();
+                using HttpClient httpClient = await GetClient();
                 // A null datas is sent as an empty form body.
                 var content = new FormUrlEncodedContent(datas ?? new Dictionary<string, string>());
                 var response = await httpClient.PostAsync(syncUrl + controller + "/" + action, content);
@@ -49,7 +49,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         {
             try
             {
-                HttpClient httpClient = await GetClient();
+                using HttpClient httpClient = await GetClient();
                 // Parameters become path segments, e.g. ("Box","Remove","4","7") gives
                 // Box/Remove/4/7. No parameters leave a trailing slash.
                 string url = syncUrl + controller + "/" + action + "/" + string.Join("/", parameters);
@@ -68,7 +68,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         {
             try
             {
-                HttpClient httpClient = await GetClient();
+                using HttpClient httpClient = await GetClient();
                 // Sends JSON instead of form data; a null datas serializes to the literal "null".
                 var content = new StringContent(JsonConvert.SerializeObject(datas), Encoding.UTF8, "application/json");
                 var response = await httpClient.PostAsync(syncUrl + controller + "/" + action, content);
@@ -88,7 +88,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         {
             try
             {
-                HttpClient httpClient = await GetClient();
+                using HttpClient httpClient = await GetClient();
                 var content = new StringContent(JsonConvert.SerializeObject(datas), Encoding.UTF8, "application/json");
                 var response = await httpClient.PostAsync(syncUrl + controller + "/" + action, content);
                 response.EnsureSuccessStatusCode();
@@ -110,7 +110,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
 
             try
             {
-                HttpClient httpClient = await GetClient();
+                using HttpClient httpClient = await GetClient();
                 var response = await httpClient.GetAsync(syncUrl + controller + "/" + action);
                 response.EnsureSuccessStatusCode();
                 var resultString = await response.Content.ReadAsStringAsync();
@@ -134,7 +134,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
 
             try
             {
-                HttpClient httpClient = await GetClient();
+                using HttpClient httpClient = await GetClient();
                 string url = syncUrl + controller + "/" + action + "/" + string.Join("/", parameters);
                 var response = await httpClient.GetAsync(url);
                 response.EnsureSuccessStatusCode();
@@ -193,7 +193,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
 
         /// <summary>
         /// A new client per call with a 10-second timeout, carrying the stored login key as bearer
-        /// token.
+        /// token; each caller disposes it.
         /// </summary>
         private async Task<HttpClient> GetClient()
         {

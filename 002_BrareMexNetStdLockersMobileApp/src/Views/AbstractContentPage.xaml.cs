@@ -11,7 +11,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 {
     public class AbstractContentPage : ContentPage
     {
-        public AbstractContentPage()
+        /// <summary>
+        /// Subscribed once for all pages, since ShowAppLink needs no page: one app link opens one
+        /// popup, however many pages were created.
+        /// </summary>
+        static AbstractContentPage()
         {
             // AppLink
             App.AppLinkDetected += new EventHandler((s, e) => ShowAppLink());

@@ -27,6 +27,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
     {
         public ActivityPageViewModel Model;
 
+        /// <summary>
+        /// Ends the refresh loop of the page's current appearance.
+        /// </summary>
+        private CancellationTokenSource refreshing;
+
         public ActivityPage()
         {
             InitializeComponent();
@@ -43,14 +48,12 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 else
                     Model.PostPosition++;
             };
-            Model.PostTimer.Start();
-
-            Thread refreshingThread = new(new ParameterizedThreadStart(Refreshing));
-            refreshingThread.Start();
-
-            // Closing any popup reloads posts, activities and favourites.
-            PopupNavigation.Instance.Popped += async (s, e) => await LoadData();
         }
+
+        /// <summary>
+        /// Closing any popup over the shown page reloads posts, activities and favourites.
+        /// </summary>
+        private async void Popup_Popped(object sender, PopupNavigationEventArgs e) => await LoadData();
 
         protected override bool OnBackButtonPressed()
         {
@@ -59,11 +62,13 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
         private void Refreshing(object obj)
         {
-            // The loop runs on the main thread. Task.Delay yields between passes, so the UI stays
-            // responsive while Activities re-raises its change notification every second.
+            // The loop runs on the main thread until the page disappears (obj is the token of that
+            // appearance). Task.Delay yields between passes, so the UI stays responsive while
+            // Activities re-raises its change notification every second.
+            var token = (CancellationToken)obj;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                while(true)
+                while(!token.IsCancellationRequested)
                 {
                     await Task.Delay(1000);
 
@@ -72,8 +77,23 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             });
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            PopupNavigation.Instance.Popped -= Popup_Popped;
+            Model.PostTimer.Stop();
+            refreshing?.Cancel();
+        }
+
         protected override async void OnAppearing()
         {
+            PopupNavigation.Instance.Popped += Popup_Popped;
+            Model.PostTimer.Start();
+
+            refreshing = new CancellationTokenSource();
+            Thread refreshingThread = new(new ParameterizedThreadStart(Refreshing));
+            refreshingThread.Start(refreshing.Token);
+
             Model.ProfileIcon = (await UserFactory.GetCurrentUser(false))?.ProfileIcon;
             Model.ProfileIconChip = !await SecureStorageFactory.GetBool("DomainViewed");
 

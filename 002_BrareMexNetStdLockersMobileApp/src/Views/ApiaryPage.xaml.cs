@@ -31,18 +31,27 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
             Model = new ApiaryListPageViewModel();
             BindingContext = Model;
+        }
 
-            // The handler is added once for each page instance and reloads the list when the app
-            // reports a link association.
-            App.AppLinkAssociated += async (s, e) =>
-            {
-                await LoadData();
-            };
+        /// <summary>
+        /// Reloads the list when the app reports a link association while the page is shown; a
+        /// hidden page reloads when it appears again.
+        /// </summary>
+        private async void App_AppLinkAssociated(object sender, EventArgs e)
+        {
+            await LoadData();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            App.AppLinkAssociated -= App_AppLinkAssociated;
         }
 
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            App.AppLinkAssociated += App_AppLinkAssociated;
             // The shared client is reset before every reload, so LoadData works with a client
             // created afresh each time the page appears.
             App.client = null;
@@ -82,7 +91,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 }
                 catch(Exception ex)
                 {
-
+                    ToastFactory.ToastError(TranslationFactory.Translate("error_unknown").ToString());
                 }
 
                 // Location, the location-ordered apiaries and the available ones.
@@ -550,7 +559,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 ManageApiaryList();
                 Model.IsLoading = false;
             }
-            catch (Exception exception) { }
+            catch (Exception exception)
+            {
+                Model.IsLoading = false;
+                ToastFactory.ToastError(TranslationFactory.Translate("error_unknown").ToString());
+            }
         }
 
         private ViewCell LoadAvailableApiaryTemplate()

@@ -108,8 +108,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 var syncJob = new SyncJob();
                 isOk = await syncJob.Post("Account", "Remove");
             }
+            else
+                return;
 
-            // Logout happens only after the user confirmed and the server accepted the removal.
+            // Logout happens only after the user confirmed and the server accepted the removal;
+            // the error alert only after the server refused it.
             if (isOk)
             {
                 var loginJob = new LoginJob();

@@ -107,7 +107,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.WebSocket
             {
                 await Connection.SendAsync("Login", this.ClientWebSocketModel);
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex)
             {
                 Console.WriteLine("ERROR : " + ex.Message);
             }
@@ -115,8 +115,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.WebSocket
 
         /// <summary>
         /// Retries every five seconds until the connection is up, unless Disconnect has cleared
-        /// reconnect. Each failed attempt blocks the calling thread while it sleeps and then
-        /// recurses.
+        /// reconnect. Each failed attempt waits without blocking the calling thread (the UI thread
+        /// when a page built the client) and then recurses.
         /// </summary>
         protected virtual async void Connect()
         {
@@ -137,7 +137,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.WebSocket
 
             if (Connection.State != HubConnectionState.Connected)
             {
-                System.Threading.Thread.Sleep(5000);
+                await Task.Delay(5000);
                 Connect();
             }
         }

@@ -227,8 +227,8 @@ public partial class LockerOwnership : AbstractDataModel
         var pourcent = (Expiration - DateTime.Now).TotalSeconds * 10 / totalSeconds;
         // The scale runs from 0 to 10 stars to match the 10 used by SpaceLineSizeBeforeExpiration.
         // For example, with 100 s between TimeCreated and Expiration and 25 s left, this gives 2.5
-        // stars filled and 7.5 empty. Past expiry the value is clamped to 0; before TimeCreated it
-        // can go above 10, and the space would then be negative.
-        LineSizeBeforeExpiration = new GridLength((pourcent >= 0 ? pourcent : 0), GridUnitType.Star);
+        // stars filled and 7.5 empty. Past expiry the value is clamped to 0, and before TimeCreated
+        // (a device clock behind the server's) to 10, so the space is never negative.
+        LineSizeBeforeExpiration = new GridLength(Math.Min(pourcent >= 0 ? pourcent : 0, 10), GridUnitType.Star);
     }
 }

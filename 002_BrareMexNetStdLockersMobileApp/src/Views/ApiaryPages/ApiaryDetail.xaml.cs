@@ -39,8 +39,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
             this.BindingContext = Model;
 
 
-            // Ticks every 100 ms for the life of the page; returning true keeps the timer alive
-            // even after the page disappears.
+            // Ticks every 100 ms for the life of the page; once the page is popped (no parent) the
+            // timer stops, so a closed page is not kept alive and refreshed.
             Device.StartTimer(TimeSpan.FromMilliseconds(100), () =>
             {
                 // Refresh timeline
@@ -49,7 +49,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
                     locker.RefreshLine();
                 }
 
-                return true;
+                return Parent != null;
             });
         }
 
@@ -108,11 +108,12 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
         {
             base.OnDisappearing();
 
-            App.client.ErrorReceived -= Client_ErrorReceived;
-            App.client.OnSensorResult -= Client_OnSensorResult;
-
             if (App.client != null)
             {
+                App.client.ErrorReceived -= Client_ErrorReceived;
+                App.client.OnSensorResult -= Client_OnSensorResult;
+                App.client.CodeResultReceived -= Client_CodeResultReceived;
+
                 await App.client.Disconnect();
             }
         }
@@ -311,29 +312,32 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
             if (!Model.CanClick) {
                 return;
             }
-            // Blocks repeat taps until the request finishes; the flag is only reset at the end, so
-            // an exception below would leave taps blocked.
+            // Blocks repeat taps until the request finishes; the flag is reset in finally, so an
+            // exception below does not leave taps blocked.
             Model.CanClick = false;
 
-            if (Model.IsAdmin) {
-                var ownership = await new global::BrareMex.NetStd.Lockers.MobileApp.Jobs.SyncJob().GetOne<global::BrareMex.NetStd.Lockers.MobileApp.Models.Core.LockerOwnership>("Locker", "GetOwnership", new string[] { locker.Id });
-                // For admins the id is overwritten with the looked-up ownership id; a failed
-                // lookup leaves it null, which sends the error branch below.
-                locker.Id = ownership?.Id;
-            }
+            try {
+                if (Model.IsAdmin) {
+                    var ownership = await new global::BrareMex.NetStd.Lockers.MobileApp.Jobs.SyncJob().GetOne<global::BrareMex.NetStd.Lockers.MobileApp.Models.Core.LockerOwnership>("Locker", "GetOwnership", new string[] { locker.Id });
+                    // For admins the id is overwritten with the looked-up ownership id; a failed
+                    // lookup leaves it null, which sends the error branch below.
+                    locker.Id = ownership?.Id;
+                }
 
-            if (!string.IsNullOrEmpty(locker?.Id)) {
-                await App.client.CodeRequest(new global::BrareMex.NetStd.Lockers.MobileApp.WebSocket.Models.CodeRequestWebSocketModel() {
-                    LockerOwnershipId = locker.Id,
-                    DestinationId = Model.Apiary.Id
-                });
-            } else {
-                global::BrareMex.NetStd.Lockers.MobileApp.Factories.ToastFactory.ToastError(global::BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("error_occurred"));
-            }
+                if (!string.IsNullOrEmpty(locker?.Id)) {
+                    await App.client.CodeRequest(new global::BrareMex.NetStd.Lockers.MobileApp.WebSocket.Models.CodeRequestWebSocketModel() {
+                        LockerOwnershipId = locker.Id,
+                        DestinationId = Model.Apiary.Id
+                    });
+                } else {
+                    global::BrareMex.NetStd.Lockers.MobileApp.Factories.ToastFactory.ToastError(global::BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("error_occurred"));
+                }
 
-            // Keeps taps blocked 500 ms after the request to absorb rapid repeats.
-            await global::System.Threading.Tasks.Task.Delay(500);
-            Model.CanClick = true;
+                // Keeps taps blocked 500 ms after the request to absorb rapid repeats.
+                await global::System.Threading.Tasks.Task.Delay(500);
+            } finally {
+                Model.CanClick = true;
+            }
         }
 
         #region Templates

@@ -6,6 +6,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
+using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using System.Threading.Tasks;
 
@@ -52,6 +53,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
             }
             catch (Exception)
             {
+                // For example the contacts permission refused: the list stays empty.
+                ToastFactory.ToastError(TranslationFactory.Translate("error_occurred"));
             }
 
             // Runs after a failure or an empty result as well, so the loading state always clears
