@@ -1,6 +1,6 @@
 namespace BrareMex.NetStd.Lockers.MobileApp.Controls;
 
-public static class StaticClass
+public static class ExceptionExtension
 {
     /// <summary>
     /// Writes the message and the inner exception, but not the outer stack trace.
