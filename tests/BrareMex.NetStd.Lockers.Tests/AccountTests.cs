@@ -19,7 +19,7 @@ using static BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory;
 namespace BrareMex.NetStd.Lockers.Tests;
 
 /// <summary>
-/// Jobs 8 to 13, 19 and 20: activity tab, menu, badges, e-mail addresses, my account, settings,
+/// Activity tab, menu, badges, e-mail addresses, my account, settings,
 /// app links, push notifications.
 /// </summary>
 [Collection("App")]

@@ -16,8 +16,8 @@ using LockersView = BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages.Lockers;
 namespace BrareMex.NetStd.Lockers.Tests;
 
 /// <summary>
-/// Jobs 15, 16 and 21 and job 6's admin prompt: the apiary tab, the apiary detail with opening a
-/// locker, the Free/Loan/Lockers views. Paul's apiaries and lockers, restored by each test.
+/// The apiary tab, the apiary detail with opening a locker, the admin's API address prompt, the
+/// Free/Loan/Lockers views. Paul's apiaries and lockers, restored by each test.
 /// </summary>
 [Collection("App")]
 public class ApiaryTests

@@ -14,7 +14,7 @@ using Xamarin.Forms.Headless;
 namespace BrareMex.NetStd.Lockers.Tests;
 
 /// <summary>
-/// Jobs 17 and 18: the share tab and a new share.
+/// The share tab and a new share.
 /// </summary>
 [Collection("App")]
 public class ShareTests

@@ -11,7 +11,7 @@ using Xamarin.Forms.Headless;
 namespace BrareMex.NetStd.Lockers.Tests;
 
 /// <summary>
-/// Jobs 1 to 7 and 14: start, sign in, register, forgotten password, contact us, API address,
+/// Start, sign in, register, forgotten password, contact us, API address,
 /// main tabs, log out.
 /// </summary>
 [Collection("App")]
