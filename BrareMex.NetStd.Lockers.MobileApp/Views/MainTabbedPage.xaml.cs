@@ -1,10 +1,13 @@
 namespace BrareMex.NetStd.Lockers.MobileApp.Views {
     using System;
+    using BrareMex.NetStd.Lockers.MobileApp.Factories;
+    using BrareMex.NetStd.Lockers.MobileApp.Jobs;
+    using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
     
     
-    public partial class MainTabbedPage : global::Xamarin.Forms.TabbedPage {
+    public partial class MainTabbedPage : TabbedPage {
         /// <summary>
         /// Push registration and the session refresh start before the tabs exist; the refresh is
         /// not awaited, so the tabs can appear before it finishes.
@@ -21,13 +24,13 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views {
         /// constructor.
         /// </summary>
         private async void UpdateConnection() {
-            BrareMex.NetStd.Lockers.MobileApp.Jobs.LoginJob job = new BrareMex.NetStd.Lockers.MobileApp.Jobs.LoginJob();
-            BrareMex.NetStd.Lockers.MobileApp.ViewModels.LogoutPageViewModel viewmodel = new BrareMex.NetStd.Lockers.MobileApp.ViewModels.LogoutPageViewModel();
-            viewmodel.LoginKey = await BrareMex.NetStd.Lockers.MobileApp.Factories.SecureStorageFactory.Get("LoginKey");
+            LoginJob job = new LoginJob();
+            LogoutPageViewModel viewmodel = new LogoutPageViewModel();
+            viewmodel.LoginKey = await SecureStorageFactory.Get(Constants.SecureStorageLoginKey);
             await job.Update(viewmodel);
 
             // The token update runs only after the login update has completed.
-            BrareMex.NetStd.Lockers.MobileApp.Jobs.NotificationJob notificationJob = new BrareMex.NetStd.Lockers.MobileApp.Jobs.NotificationJob();
+            NotificationJob notificationJob = new NotificationJob();
             await notificationJob.UpdateToken();
         }
 
@@ -35,9 +38,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views {
         /// Tab order follows the Add order: activity, apiary, share.
         /// </summary>
         private void LoadTabs() {
-            this.LoadTab(new ActivityPage(), BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("tabbedpage_activity"), "activity.png", "Activity");
-            this.LoadTab(new ApiaryPage(), BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("tabbedpage_apiary"), "hive.png", "Apiary");
-            this.LoadTab(new SharePage(), BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("tabbedpage_share"), "share.png", "Share");
+            this.LoadTab(new ActivityPage(), TranslationFactory.Translate("tabbedpage_activity"), "activity.png", "Activity");
+            this.LoadTab(new ApiaryPage(), TranslationFactory.Translate("tabbedpage_apiary"), "hive.png", "Apiary");
+            this.LoadTab(new SharePage(), TranslationFactory.Translate("tabbedpage_share"), "share.png", "Share");
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using BrareMex.NetStd.Lockers.MobileApp.Extensions;
 using BrareMex.NetStd.Lockers.MobileApp.Factories;
 using BrareMex.NetStd.Lockers.MobileApp.Jobs;
 using BrareMex.NetStd.Lockers.MobileApp.Models.Core;
+using BrareMex.NetStd.Lockers.MobileApp.Utilities;
 using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
 using BrareMex.NetStd.Lockers.MobileApp.WebSocket;
 using BrareMex.NetStd.Lockers.MobileApp.WebSocket.Models;
@@ -209,18 +210,18 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
 
         private void Locker_Tapped(object sender, EventArgs e)
         {
-            var layerBox = (sender as View).BindingContext as LockerOwnership;
+            var locker = (sender as View).BindingContext as LockerOwnership;
 
             // Tapping the selected locker again deselects it and restores the site name as the
             // title.
-            if (Model.LockerSelected == layerBox)
+            if (Model.LockerSelected == locker)
             {
                 Model.LockerSelected = null;
                 Title = Model.Apiary.Name;
             }
             else
             {
-                Model.LockerSelected = layerBox;
+                Model.LockerSelected = locker;
                 Title = Model.LockerSelected.Name;
             }
         }
@@ -229,7 +230,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
         {
             // Only a Frame sender carries a locker binding here; other senders are ignored without
             // prompting.
-            if (!(sender as View is Frame))
+            if (!(sender is Frame))
             {
                 return;
             }
@@ -300,12 +301,12 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
         /// Plays the tap effect, then asks the server for an access code for the locker; returns
         /// early if the hub is not connected or a request is already running.
         /// </summary>
-        private async global::System.Threading.Tasks.Task RequestLockerCode(global::Xamarin.Forms.View element, global::BrareMex.NetStd.Lockers.MobileApp.Models.Core.LockerOwnership locker) {
-            await global::BrareMex.NetStd.Lockers.MobileApp.Utilities.EffectUtility.LockerEffect(element);
+        private async Task RequestLockerCode(View element, LockerOwnership locker) {
+            await EffectUtility.LockerEffect(element);
 
             // Checked before the tap guard, so a disconnected tap never sets CanClick to false.
-            if (App.client?.Connection?.State != global::Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connected) {
-                ShowConnectionError(global::BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("apiary_unavailable"));
+            if (App.client?.Connection?.State != Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connected) {
+                ShowConnectionError(TranslationFactory.Translate("apiary_unavailable"));
                 return;
             }
 
@@ -318,23 +319,23 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
 
             try {
                 if (Model.IsAdmin) {
-                    var ownership = await new global::BrareMex.NetStd.Lockers.MobileApp.Jobs.SyncJob().GetOne<global::BrareMex.NetStd.Lockers.MobileApp.Models.Core.LockerOwnership>("Locker", "GetOwnership", new string[] { locker.Id });
+                    var ownership = await new SyncJob().GetOne<LockerOwnership>("Locker", "GetOwnership", new string[] { locker.Id });
                     // For admins the id is overwritten with the looked-up ownership id; a failed
                     // lookup leaves it null, which sends the error branch below.
                     locker.Id = ownership?.Id;
                 }
 
                 if (!string.IsNullOrEmpty(locker?.Id)) {
-                    await App.client.CodeRequest(new global::BrareMex.NetStd.Lockers.MobileApp.WebSocket.Models.CodeRequestWebSocketModel() {
+                    await App.client.CodeRequest(new CodeRequestWebSocketModel() {
                         LockerOwnershipId = locker.Id,
                         DestinationId = Model.Apiary.Id
                     });
                 } else {
-                    global::BrareMex.NetStd.Lockers.MobileApp.Factories.ToastFactory.ToastError(global::BrareMex.NetStd.Lockers.MobileApp.Factories.TranslationFactory.Translate("error_occurred"));
+                    ToastFactory.ToastError(TranslationFactory.Translate("error_occurred"));
                 }
 
                 // Keeps taps blocked 500 ms after the request to absorb rapid repeats.
-                await global::System.Threading.Tasks.Task.Delay(500);
+                await Task.Delay(500);
             } finally {
                 Model.CanClick = true;
             }
@@ -657,7 +658,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.ApiaryPages
             RelativeLayout.SetWidthConstraint(sharesBadge, Constraint.Constant(14));
             // The badge sits at a fixed point, 32 units from the left and 6 above the top. Its
             // 14-unit size makes it overlap the top-right corner of the 36-unit icon.
-            RelativeLayout.SetXConstraint(sharesBadge, Constraint.RelativeToParent(parent => parent.Width * 0 + 32));
+            RelativeLayout.SetXConstraint(sharesBadge, Constraint.Constant(32));
             RelativeLayout.SetYConstraint(sharesBadge, Constraint.Constant(-6));
             // The badge is shown or hidden from Shares.Count through NumberZeroVisibleConverter. A
             // null Shares makes the path fail to resolve, so the converter sees no count.

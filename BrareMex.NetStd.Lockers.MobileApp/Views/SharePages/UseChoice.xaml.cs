@@ -1,13 +1,16 @@
+using BrareMex.NetStd.Lockers.MobileApp.ViewModels;
+using Xamarin.Forms;
+
 namespace BrareMex.NetStd.Lockers.MobileApp.Views.SharePages {
-    public partial class UseChoice : Xamarin.Forms.ContentView {
+    public partial class UseChoice : ContentView {
         
-        public BrareMex.NetStd.Lockers.MobileApp.ViewModels.ShareDetailsViewModel Model;
+        public ShareDetailsViewModel Model;
         
         /// <summary>
         /// Page must be built with the shared details view model; it becomes the binding context,
         /// so every binding in the layout resolves against it.
         /// </summary>
-        public UseChoice(BrareMex.NetStd.Lockers.MobileApp.ViewModels.ShareDetailsViewModel model) {
+        public UseChoice(ShareDetailsViewModel model) {
             this.InitializeComponent();
             this.Model = model;
             this.BindingContext = Model;
