@@ -52,7 +52,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp
             // launch of build 1.2.12, so that build starts with it unset.
             if (VersionTracking.IsFirstLaunchForBuild("1.2.12") || VersionTracking.IsFirstLaunchEver)
             {
-                await SecureStorageFactory.Set("DomainViewed", false);
+                await SecureStorageFactory.Set(Constants.SecureStorageDomainViewedKey, false);
             }
             // With no push plugin instance, startup stops here: no handlers are attached and the
             // notification state is not reset.
@@ -137,9 +137,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp
         {
             // Only a token that differs from the stored one is saved and pushed through
             // UpdateToken, so repeated refreshes with the same token cause no extra work.
-            if(await SecureStorageFactory.Get("PushNotificationToken") != e.Token)
+            if(await SecureStorageFactory.Get(Constants.PushNotificationTokenKey) != e.Token)
             {
-                await SecureStorageFactory.Set("PushNotificationToken", e.Token);
+                await SecureStorageFactory.Set(Constants.PushNotificationTokenKey, e.Token);
                 await new NotificationJob().UpdateToken();
             }
         }

@@ -86,7 +86,7 @@ public class TranslationFactory
         Language language = languages.FirstOrDefault(d => d.Id == languageRef || d.Code.ToLower() == languageRef.ToLower());
         if (string.IsNullOrEmpty(language?.Id))
         {
-            language = languages.FirstOrDefault(d => d.Code.ToLower() == "fr");
+            language = languages.FirstOrDefault(d => d.Code.ToLower() == Constants.DefaultLanguageSession);
             if (string.IsNullOrEmpty(language?.Id))
             {
                 return "bee_" + translationCode;
@@ -110,7 +110,7 @@ public class TranslationFactory
         Language language = languages.FirstOrDefault(d => d.Id == languageId || d.Code.ToLower() == languageId.ToLower());
         if (string.IsNullOrEmpty(language?.Id))
         {
-            language = languages.FirstOrDefault(d => d.Code.ToLower() == "fr");
+            language = languages.FirstOrDefault(d => d.Code.ToLower() == Constants.DefaultLanguageSession);
             if (string.IsNullOrEmpty(language?.Id))
             {
                 return "bee_" + translationCode;

@@ -15,7 +15,7 @@ public static class UserFactory
     public static string GetLanguageId()
     {
         // With no signed-in user this is "fr", the same fallback that Translate uses.
-        return CurrentUser?.LanguageId ?? "fr";
+        return CurrentUser?.LanguageId ?? Constants.DefaultLanguageSession;
     }
 
     /// <summary>
@@ -30,7 +30,7 @@ public static class UserFactory
             if (!string.IsNullOrEmpty(account?.Id))
             {
                 CurrentUser = account;
-                await SecureStorage.SetAsync("LoginKey", account.LoginKey);
+                await SecureStorage.SetAsync(Constants.SecureStorageLoginKey, account.LoginKey);
             }
         }
         return CurrentUser;

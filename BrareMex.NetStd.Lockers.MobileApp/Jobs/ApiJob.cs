@@ -14,7 +14,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
             {
                 // Waits synchronously for storage; the read runs on the thread pool, so a caller on
                 // the UI thread does not block the context the read's continuation needs.
-                string? value = Task.Run(() => SecureStorageFactory.Get("ApiUrlKey")).Result;
+                string? value = Task.Run(() => SecureStorageFactory.Get(Constants.ApiUrlKey)).Result;
                 // An empty or missing stored value falls back to the built-in base URL, so ApiUrl
                 // is never empty.
                 return string.IsNullOrEmpty(value) ? "https://api.lockers-service.example/Api/" : value!;

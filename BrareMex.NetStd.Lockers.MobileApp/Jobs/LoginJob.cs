@@ -32,7 +32,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
             // leaves any earlier key in place.
             if (!string.IsNullOrEmpty(ret?.LoginKey))
             {
-                await SecureStorage.SetAsync("LoginKey", ret!.LoginKey);
+                await SecureStorage.SetAsync(Constants.SecureStorageLoginKey, ret!.LoginKey);
             }
             
             // The loading dialog is hidden after storage completes; an exception above would leave
@@ -46,11 +46,11 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
             UserDialogs.Instance.ShowLoading("Déconnexion...");
             var ret = await job.PostAsync(job.GenerateUrl("Login/Logout"), new LogoutPageViewModel()
             {
-                LoginKey = await SecureStorageFactory.Get("LoginKey")
+                LoginKey = await SecureStorageFactory.Get(Constants.SecureStorageLoginKey)
             }.ToDictionary());
             // Local sign-out happens whatever the server answered, so the user is always logged
             // out on the device.
-            SecureStorage.Remove("LoginKey");
+            SecureStorage.Remove(Constants.SecureStorageLoginKey);
             UserFactory.Reset();
             await App.MainNavigation!.PopToRootAsync();
             UserDialogs.Instance.HideLoading();

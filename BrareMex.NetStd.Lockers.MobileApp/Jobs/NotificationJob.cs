@@ -18,8 +18,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         public async Task UpdateToken()
         {
             // Both the session key and the push token must be present, or nothing is sent.
-            string? loginKey = await SecureStorageFactory.Get("LoginKey");
-            string? pushNotificationToken = await SecureStorageFactory.Get("PushNotificationToken");
+            string? loginKey = await SecureStorageFactory.Get(Constants.SecureStorageLoginKey);
+            string? pushNotificationToken = await SecureStorageFactory.Get(Constants.PushNotificationTokenKey);
 
             if (string.IsNullOrEmpty(pushNotificationToken) || string.IsNullOrEmpty(loginKey))
             {
@@ -44,8 +44,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         /// </summary>
         public async Task RemoveToken()
         {
-            string? loginKey = await SecureStorageFactory.Get("LoginKey");
-            string? pushNotificationToken = await SecureStorageFactory.Get("PushNotificationToken");
+            string? loginKey = await SecureStorageFactory.Get(Constants.SecureStorageLoginKey);
+            string? pushNotificationToken = await SecureStorageFactory.Get(Constants.PushNotificationTokenKey);
 
             if (string.IsNullOrEmpty(pushNotificationToken) || string.IsNullOrEmpty(loginKey))
             {
@@ -66,7 +66,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
         /// </summary>
         public async Task Reset(int badge = 0)
         {
-            string? pushNotificationToken = await SecureStorageFactory.Get("PushNotificationToken");
+            string? pushNotificationToken = await SecureStorageFactory.Get(Constants.PushNotificationTokenKey);
 
             if (string.IsNullOrEmpty(pushNotificationToken))
             {

@@ -176,8 +176,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
             client.Timeout = new System.TimeSpan(0, 0, 10);
             // The login key goes both in a custom header and as the bearer token, and is empty
             // when there is none.
-            client.DefaultRequestHeaders.Add("LoginKey", await SecureStorageFactory.Get("LoginKey") ?? string.Empty);
-            client.DefaultRequestHeaders.Authorization = new("Bearer", await SecureStorageFactory.Get("LoginKey"));
+            client.DefaultRequestHeaders.Add("LoginKey", await SecureStorageFactory.Get(Constants.SecureStorageLoginKey) ?? string.Empty);
+            client.DefaultRequestHeaders.Authorization = new("Bearer", await SecureStorageFactory.Get(Constants.SecureStorageLoginKey));
 
             try
             {
@@ -201,7 +201,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Jobs
             {
                 Timeout = new System.TimeSpan(0, 0, 10)
             };
-            httpClient.DefaultRequestHeaders.Authorization = new("Bearer", await SecureStorageFactory.Get("LoginKey"));
+            httpClient.DefaultRequestHeaders.Authorization = new("Bearer", await SecureStorageFactory.Get(Constants.SecureStorageLoginKey));
             return httpClient;
         }
     }

@@ -95,7 +95,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             refreshingThread.Start(refreshing.Token);
 
             Model.ProfileIcon = (await UserFactory.GetCurrentUser(false))?.ProfileIcon;
-            Model.ProfileIconChip = !await SecureStorageFactory.GetBool("DomainViewed");
+            Model.ProfileIconChip = !await SecureStorageFactory.GetBool(Constants.SecureStorageDomainViewedKey);
 
             base.OnAppearing();
 

@@ -110,7 +110,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
         {
             // Writes a fixed address under "ApiUrlKey". The toast asks for a restart, so the new
             // address is only picked up on the next launch.
-            await SecureStorageFactory.Set("ApiUrlKey", "https://api.lockers.example/Api/");
+            await SecureStorageFactory.Set(Constants.ApiUrlKey, "https://api.lockers.example/Api/");
             ToastFactory.ToastSuccess("Veuillez redémarrer votre application");
         }
     }

@@ -75,5 +75,5 @@ public partial class Apiary:AbstractDataModel
     /// <summary>
     /// The placeholder "###" is shown when either the customer or the area name is null or empty.
     /// </summary>
-    public string SubName => !string.IsNullOrEmpty(CustomerName) && !string.IsNullOrEmpty(AreaName) ? $"{CustomerName} - {AreaName}" : "###";
+    public string SubName => !string.IsNullOrEmpty(CustomerName) && !string.IsNullOrEmpty(AreaName) ? $"{CustomerName} - {AreaName}" : Constants.DefaultEmptyCharacters;
 }
