@@ -10,7 +10,7 @@ public static class ImageExtension
     /// </summary>
     public static void ResizeAndSave(string path, Stream stream, int width, int height)
     {
-        using (var image = SixLabors.ImageSharp.Image.Load(stream, out var format))
+        using (var image = SixLabors.ImageSharp.Image.Load(stream))
         {
             image.Mutate(x => x.Resize(width, height));
             image.Save(path);

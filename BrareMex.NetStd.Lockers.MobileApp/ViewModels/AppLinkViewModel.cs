@@ -20,10 +20,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
 		[ObservableProperty]
 		bool isDomainValid;
 		/// <summary>
-		/// Apiary null formats as empty; the ?? never applies because string.Format does not return
-		/// null.
+		/// Apiary null formats as empty.
 		/// </summary>
-		public string ContentText => string.Format(TranslationFactory.Translate("applink_content"), Apiary?.Name) ?? "";
-		public string ContentSubText => string.Format(TranslationFactory.Translate("applink_domaininvalid"), Apiary?.CustomerName) ?? "";
+		public string ContentText => string.Format(TranslationFactory.Translate("applink_content"), Apiary?.Name);
+		public string ContentSubText => string.Format(TranslationFactory.Translate("applink_domaininvalid"), Apiary?.CustomerName);
 	}
 }

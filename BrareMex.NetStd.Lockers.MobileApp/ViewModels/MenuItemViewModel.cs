@@ -10,7 +10,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
         /// The key includes the theme name, e.g. "TextColorDark", so a resource must exist for each
         /// theme value.
         /// </summary>
-        private Color _textColor = (Color)Xamarin.Forms.Application.Current.Resources[$"TextColor{Xamarin.Forms.Application.Current.UserAppTheme.ToString()}"];
+        private Color _textColor = (Color)Xamarin.Forms.Application.Current.Resources[$"TextColor{Xamarin.Forms.Application.Current.UserAppTheme}"];
 
         [ObservableProperty]
         private string name;

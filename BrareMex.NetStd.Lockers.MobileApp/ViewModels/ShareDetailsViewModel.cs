@@ -91,7 +91,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
                 // chosen. The trailing "..." marks the summary as waiting for a recipient.
                 if (!String.IsNullOrEmpty(LockerSelected?.Id))
                 {
-                    if (!String.IsNullOrEmpty(AccountSelected?.Id) == false)
+                    if (String.IsNullOrEmpty(AccountSelected?.Id))
                     {
                         return TranslationFactory.Translate("share_a_locker") + " " + LockerSelected.Name + "...";
                     }
@@ -129,7 +129,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.ViewModels
                 // Placeholders in "share_sentence": {0} locker name, {1} recipient, {2} opening
                 // count, {3} plural suffix, {4} end date in the current culture's short format.
                 // For 1 opening {3} is empty; for 3 openings it is "s".
-                return String.Format(TranslationFactory.Translate("share_sentence"), LockerSelected.Name, !String.IsNullOrEmpty(AccountSelected?.AccountId) ? AccountSelected.AccountFullname : UserChoice.PhoneNumber , ShareUsage.OpeningNumber, ShareUsage.OpeningNumber > 1 ? "s" : String.Empty, ShareUsage.MaxDate.ToShortDateString()) ??  "";
+                return String.Format(TranslationFactory.Translate("share_sentence"), LockerSelected.Name, !String.IsNullOrEmpty(AccountSelected?.AccountId) ? AccountSelected.AccountFullname : UserChoice.PhoneNumber , ShareUsage.OpeningNumber, ShareUsage.OpeningNumber > 1 ? "s" : String.Empty, ShareUsage.MaxDate.ToShortDateString());
             }
         }
     }

@@ -69,18 +69,18 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             try
             {
                 await ManageLanguage();
-                UserDialogs.Instance.ShowLoading(TranslationFactory.Translate("loading").ToString());
+                UserDialogs.Instance.ShowLoading(TranslationFactory.Translate("loading"));
 
                 try
                 {
                     // The timestamp is set before the sync runs, so it changes even when the
                     // request fails or returns null.
                     Model.LastUpdate = DateTime.Now.ConvertToStringCustom();
-                    var resFonc = await new SyncJob().Sync<Apiary>("Apiary", "GetAllAssociated");
+                    var apiaries = await new SyncJob().Sync<Apiary>("Apiary", "GetAllAssociated");
                     // A null result leaves the previous Apiaries and groups on screen.
-                    if (resFonc != null)
+                    if (apiaries != null)
                     {
-                        Model.Apiaries = resFonc;
+                        Model.Apiaries = apiaries;
                         ManageApiaryList();
 
                         // This runs after ManageApiaryList, so the groups were built with the
@@ -91,7 +91,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 }
                 catch(Exception ex)
                 {
-                    ToastFactory.ToastError(TranslationFactory.Translate("error_unknown").ToString());
+                    ToastFactory.ToastError(TranslationFactory.Translate("error_unknown"));
                 }
 
                 // Location, the location-ordered apiaries and the available ones.
@@ -104,7 +104,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             catch (Exception ex)
             {
                 UserDialogs.Instance.HideLoading();
-                ToastFactory.ToastError(TranslationFactory.Translate("error_unknown").ToString());
+                ToastFactory.ToastError(TranslationFactory.Translate("error_unknown"));
             }
         }
 
@@ -195,8 +195,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 // a known open state.
                 swipeView.Open(OpenSwipeItem.TopItems, false);
 
-                Apiary appState = (swipeView.Parent as StackLayout).BindingContext as Apiary;
-                if (appState.IsSwipeOpen)
+                Apiary apiary = (swipeView.Parent as StackLayout).BindingContext as Apiary;
+                if (apiary.IsSwipeOpen)
                 {
                     swipeView.Close();
                 }
@@ -210,8 +210,8 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 }
                 // The stored flag is flipped after the open or close so it matches what was just
                 // done and stays in step with SwipeEnded.
-                appState.IsSwipeOpen = !appState.IsSwipeOpen;
-                ManageSwipeView(swipeView, appState.IsSwipeOpen);
+                apiary.IsSwipeOpen = !apiary.IsSwipeOpen;
+                ManageSwipeView(swipeView, apiary.IsSwipeOpen);
             });
         }
 
@@ -244,15 +244,15 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             // value.
             if (string.IsNullOrEmpty(value))
             {
-                await SecureStorageFactory.Set("ApiUrlKey", "https://api.hive-service.example/Api/");
+                await SecureStorageFactory.Set(Constants.ApiUrlKey, "https://api.hive-service.example/Api/");
             }
             else
             {
-                await SecureStorageFactory.Set("ApiUrlKey", value);
+                await SecureStorageFactory.Set(Constants.ApiUrlKey, value);
             }
 
             // The value is read back so the toast shows what was actually stored.
-            var storageValue = await SecureStorageFactory.Get("ApiUrlKey");
+            var storageValue = await SecureStorageFactory.Get(Constants.ApiUrlKey);
 
             ToastFactory.ToastSuccess($"URL Api : {storageValue}");
         }
@@ -562,7 +562,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             catch (Exception exception)
             {
                 Model.IsLoading = false;
-                ToastFactory.ToastError(TranslationFactory.Translate("error_unknown").ToString());
+                ToastFactory.ToastError(TranslationFactory.Translate("error_unknown"));
             }
         }
 
@@ -575,7 +575,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 Padding = new Thickness(0, 5)
             };
             cellLayout.SetBinding(BindableObject.BindingContextProperty, ".");
-            cellLayout.SetAppThemeColor(VisualElement.BackgroundColorProperty, (Color)GetStaticResource("BackgroundColorLight"), (Color)GetStaticResource("BackgroundColorDark"));
+            cellLayout.SetAppThemeColor(VisualElement.BackgroundColorProperty, (Color)FindResource("BackgroundColorLight"), (Color)FindResource("BackgroundColorDark"));
 
             var swipeView = new SwipeView();
             swipeView.SwipeEnded += SwipeView_SwipeEnded;
@@ -587,7 +587,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 Padding = new Thickness(40, 0),
                 HasShadow = false,
                 IsClippedToBounds = true,
-                BackgroundColor = (Color)GetStaticResource("SuccessColor"),
+                BackgroundColor = (Color)FindResource("SuccessColor"),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
@@ -619,7 +619,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
                 Margin = new Thickness(0),
                 Padding = new Thickness(0)
             };
-            apiaryFrame.SetAppThemeColor(VisualElement.BackgroundColorProperty, (Color)GetStaticResource("LockerBackgroundColorLight"), (Color)GetStaticResource("LockerBackgroundColorDark"));
+            apiaryFrame.SetAppThemeColor(VisualElement.BackgroundColorProperty, (Color)FindResource("LockerBackgroundColorLight"), (Color)FindResource("LockerBackgroundColorDark"));
 
             var selectTap = new TapGestureRecognizer();
             selectTap.Tapped += SelectApiaryButton_Clicked;
@@ -703,16 +703,6 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             cell.View = cellLayout;
 
             return cell;
-        }
-
-        private object GetStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out object value))
-            {
-                return value;
-            }
-
-            return Application.Current.Resources[key];
         }
 
         /// <summary>

@@ -37,11 +37,10 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
         private async Task LoadData() 
         {
-            var model = Model;
             var badges = await new SyncJob().Get<Badge>("Badge", "Find");
             // Each load assigns a new collection instead of editing the old one, so the list and
             // the empty-check converter get a fresh Badges value.
-            model.Badges = new ObservableCollection<Badge>(badges);
+            Model.Badges = new ObservableCollection<Badge>(badges);
             // Clearing IsLoading stops the pull-to-refresh spinner, since the ListView's
             // IsRefreshing is bound to it. It also reveals the empty-list placeholder area.
             Model.IsLoading = false;

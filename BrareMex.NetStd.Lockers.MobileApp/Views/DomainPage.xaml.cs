@@ -36,7 +36,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
         {
             base.OnAppearing();
             // This flag is stored every time the page appears, before the list is loaded.
-            await SecureStorageFactory.Set("DomainViewed", true);
+            await SecureStorageFactory.Set(Constants.SecureStorageDomainViewedKey, true);
             await LoadData();            
         }
         private async Task LoadData()
@@ -55,13 +55,13 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
         {
             // The delete gesture sits on the swipe item's Frame, so the sender is a Frame whose
             // BindingContext is the row's EmailAddress.
-            var textCell = sender as Frame;
-            if (textCell == null)
+            var frame = sender as Frame;
+            if (frame == null)
             {
                 return;
             }
 
-            EmailAddress itemSelected = textCell.BindingContext as EmailAddress;
+            EmailAddress itemSelected = frame.BindingContext as EmailAddress;
             var confirm = await UserDialogs.Instance.ConfirmAsync(TranslationFactory.Translate("emailaddress_remove_content"), TranslationFactory.Translate("emailaddress_remove_title"), okText: TranslationFactory.Translate("yes"), cancelText: TranslationFactory.Translate("no"));
 
             if (confirm)

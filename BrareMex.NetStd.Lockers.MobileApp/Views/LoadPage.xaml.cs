@@ -26,9 +26,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
 
             // A default API address is written only when no value is stored, so a saved address is
             // never overwritten.
-            if (string.IsNullOrEmpty(await SecureStorageFactory.Get("ApiUrlKey")))
+            if (string.IsNullOrEmpty(await SecureStorageFactory.Get(Constants.ApiUrlKey)))
             {
-                await SecureStorageFactory.Set("ApiUrlKey", "https://api.lockers.example/Api/");
+                await SecureStorageFactory.Set(Constants.ApiUrlKey, "https://api.lockers.example/Api/");
             }
 
             await Device.InvokeOnMainThreadAsync(GoToNextPage);
@@ -57,7 +57,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views
             }
 
             var job = new SyncJob();
-            var importantMessage = await job.Post<ImportantMessage>($"ImportantMessage", "Get", datas: new { Version = $"{VersionTracking.CurrentVersion}" });
+            var importantMessage = await job.Post<ImportantMessage>("ImportantMessage", "Get", datas: new { Version = $"{VersionTracking.CurrentVersion}" });
             if (!string.IsNullOrEmpty(importantMessage?.Message))
             {
                 await DisplayAlert("Important", importantMessage.Message, importantMessage.ButtonText);

@@ -44,10 +44,9 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
             var lat = this.Model?.Location?.Latitude.ToString()?.Replace(",", ".") ?? "0";
             var lng = this.Model?.Location?.Longitude.ToString()?.Replace(",", ".") ?? "0";
 
-            var apiaries = this.Model.Apiaries;
             var result = await new SyncJob().Get<Apiary>("Apiary", $"Find/{lat}/{lng}");
             // Merges the fetched apiaries into the bound collection, keyed by "Id".
-            apiaries.Replace(result, "Id");
+            this.Model.Apiaries.Replace(result, "Id");
         }
 
         private void SelectApiaryButton_Clicked(object sender, EventArgs e)

@@ -49,7 +49,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
         private async void RequestLockerButton_Clicked(object sender, EventArgs e)
         {
             UserDialogs.Instance.ShowLoading(TranslationFactory.Translate("loading"));
-            List<Models.DataModels.LockerGroup> groups = await new SyncJob().Sync<Models.DataModels.LockerGroup>("Locker", "Demand", new Dictionary<string, string> { { "lockerId", this.model.SelectedLocker.Id }, { "groupId", this.model.GroupSelected.Id } });
+            await new SyncJob().Sync<Models.DataModels.LockerGroup>("Locker", "Demand", new Dictionary<string, string> { { "lockerId", this.model.SelectedLocker.Id }, { "groupId", this.model.GroupSelected.Id } });
             UserDialogs.Instance.HideLoading();
             this.Close();
         }

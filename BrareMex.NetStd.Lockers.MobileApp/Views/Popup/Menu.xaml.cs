@@ -41,7 +41,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
             Model.Items.Add(new MenuItemViewModel()
             {
                 Name = TranslationFactory.Translate("menu_emailaddress"),
-                IconChip = !await SecureStorageFactory.GetBool("DomainViewed"),
+                IconChip = !await SecureStorageFactory.GetBool(Constants.SecureStorageDomainViewedKey),
                 Command = new Command(async () => {
                     await CurrentNav.PushAsync(new DomainPage(false));
                 })
@@ -77,13 +77,13 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
         /// </summary>
         private void MenuItem_Tapped(object sender, EventArgs e)
         {
-            var frame = sender as View;
+            var view = sender as View;
             // The popup is closed first. The command is then queued on the main thread, so the
             // page push or logout starts only after this handler has returned.
             Close();
             Device.BeginInvokeOnMainThread(() =>
             {
-                var menuItem = frame.BindingContext as MenuItemViewModel;
+                var menuItem = view.BindingContext as MenuItemViewModel;
                 menuItem.Command.Execute(null);
             });
         }

@@ -38,13 +38,13 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
         {
             try
             {
-                var Contacts = await Xamarin.Essentials.Contacts.GetAllAsync();
-                if (Contacts == null) return;
+                var contacts = await Contacts.GetAllAsync();
+                if (contacts == null) return;
 
                 // Only contacts with a name and at least one phone are kept, so later code can
                 // call DisplayName.ToLower() and Phones.FirstOrDefault() without a null check;
                 // sorted by name.
-                Model.AllContacts = Contacts.Where(d =>
+                Model.AllContacts = contacts.Where(d =>
                     !string.IsNullOrEmpty(d.DisplayName) &&
                     d.Phones != null &&
                     d.Phones.Count() > 0).OrderBy(d => d.DisplayName).ToList();
@@ -80,10 +80,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.Popup
         {
             // A tapped contact replaces any chosen account; only its first phone number is used.
             Model.AccountSelected = null;
-            Model.UserChoice = new UserChoiceViewModel { PhoneNumber = (sender as View).BindingContext
-                    as Xamarin.Essentials.Contact == null ? null :
-                        (sender as View).BindingContext as Xamarin.Essentials.Contact == null ? null :
-                    ((sender as View).BindingContext as Xamarin.Essentials.Contact).Phones.FirstOrDefault().PhoneNumber };
+            Model.UserChoice = new UserChoiceViewModel { PhoneNumber = ((sender as View).BindingContext as Contact)?.Phones.FirstOrDefault().PhoneNumber };
         }
 
     }

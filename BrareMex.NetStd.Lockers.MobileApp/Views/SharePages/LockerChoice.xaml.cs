@@ -18,18 +18,18 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.SharePages{
             LoadData();
         }
         async void LoadData(){
-            List<LockerList> Listed = new List<LockerList>();
-            List<LockerOwnership> Lockers = await new SyncJob().Get<LockerOwnership>("Locker","Find");
-            foreach (LockerOwnership Locker in Lockers){
+            List<LockerList> lockerLists = new List<LockerList>();
+            List<LockerOwnership> lockers = await new SyncJob().Get<LockerOwnership>("Locker","Find");
+            foreach (LockerOwnership locker in lockers){
                 // Groups lockers by ApiaryName, one group per distinct name in first-seen order. A
                 // header already present is skipped, so each apiary's lockers are collected once
                 // with the full Where scan.
-                if (Listed.FirstOrDefault(d => d.Header == Locker.ApiaryName) == null)
-                    Listed.Add(new LockerList(Lockers.Where(d => d.ApiaryName == Locker.ApiaryName).ToList()){Header = Locker.ApiaryName});
+                if (lockerLists.FirstOrDefault(d => d.Header == locker.ApiaryName) == null)
+                    lockerLists.Add(new LockerList(lockers.Where(d => d.ApiaryName == locker.ApiaryName).ToList()){Header = locker.ApiaryName});
             }
             // A new collection is assigned rather than mutating the old one, so the binding sees
             // the replaced Lockers property.
-            Model.Lockers = new ObservableCollection<LockerList>(Listed);
+            Model.Lockers = new ObservableCollection<LockerList>(lockerLists);
             // Clearing IsLoading also stops the ListView refresh spinner, which binds IsRefreshing
             // to it.
             Model.IsLoading = false;

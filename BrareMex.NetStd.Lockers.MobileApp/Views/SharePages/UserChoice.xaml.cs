@@ -102,9 +102,7 @@ namespace BrareMex.NetStd.Lockers.MobileApp.Views.SharePages
                 return;
             }
 
-            ShareResult result = default;
-
-            result = await new SyncJob().Post<ShareResult>("Share", "Add", share);
+            ShareResult result = await new SyncJob().Post<ShareResult>("Share", "Add", share);
 
             // A null response from the sync job is treated the same as a failed share.
             if (result == default || !result.Success)
