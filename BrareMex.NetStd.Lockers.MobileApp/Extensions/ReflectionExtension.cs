@@ -8,13 +8,13 @@ public static class ReflectionExtension
     /// Never returns null. If the attribute is absent, it returns a new default T, which needs a
     /// parameterless constructor.
     /// </summary>
-    public static T GetAttribute<T>(this System.Reflection.PropertyInfo type) where T : Attribute
+    public static T GetAttribute<T>(this PropertyInfo property) where T : Attribute
     {
-        var newAttributes = (T)type.GetCustomAttributes(typeof(T)).FirstOrDefault();
-        if (newAttributes == null)
+        var attribute = (T)property.GetCustomAttributes(typeof(T)).FirstOrDefault();
+        if (attribute == null)
         {
-            newAttributes = Activator.CreateInstance<T>();
+            attribute = Activator.CreateInstance<T>();
         }
-        return newAttributes;
+        return attribute;
     }
 }
